@@ -368,7 +368,7 @@ namespace Dungeon
         // low 32 bits, which may be negative.
         int seed = (int)System.DateTime.Now.Ticks;
         UnityEngine.Random.seed = seed;
-        RoleLocation location = RoleStart.GetStartCell() as RoleLocation;
+        RoleLocation location = RoleStart.GetStartCell();
         m_activePlayer = Player.Create(location, m_activeSave);
         if (m_activePlayer == null)
         {

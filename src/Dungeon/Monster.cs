@@ -399,7 +399,7 @@ namespace Dungeon
 			m_meleeRangeMin = 2.5f;
 			foreach (Melee melee in m_melees)
 			{
-				float rangeMax = melee.GetAssaultData(0).rangeMax;
+				float rangeMax = ((AssaultInterface)melee).GetAssaultData(0).rangeMax;
 				if (rangeMax < m_meleeRangeMin)
 					m_meleeRangeMin = rangeMax;
 			}
@@ -714,7 +714,7 @@ namespace Dungeon
 				foreach (Melee melee in m_melees)
 				{
 					Melee.Available avail = melee.AttackAvailable(this, mStats, m_attackTarget, pStats, out rollData, out damageData);
-					if (avail == Melee.Available.AVAILABLE)
+					if (avail == Melee.Available.READY)
 					{
 						availables.Add(melee);
 						int damage = rollData.EstimateDamage(damageData);

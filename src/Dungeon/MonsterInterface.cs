@@ -8,6 +8,9 @@ namespace Dungeon
 	public interface MonsterInterface
 	{
 		string name { get; }
+		string key { get; }
+		bool scarce { get; }
+		string description { get; }
 		MonsterData data { get; }
 		bool Validate();
 		AnimationModel InstantiateModel();

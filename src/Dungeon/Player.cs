@@ -10,7 +10,7 @@ namespace Dungeon
     /// The hero piece. It is built only through Create, and it keeps lineage, class, level,
     /// experience and inventory alongside the base character state.
     /// </summary>
-    public class Player : Character
+    public class Player : Character, TutorialActor
     {
         public const int PLAYER_LEVEL_MAX = 10;
         

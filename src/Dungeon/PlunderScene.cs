@@ -229,7 +229,7 @@ public class PlunderScene : MonoBehaviour {
         m_detailModel.Initialize(0, null, slotObj);
       } else {
         SlotDetail detail = new SlotDetail("UNKNOWN NAME");
-        detail.SetParagraph("No information");
+        detail.SetParagraph("No information", Color.white);
         m_detailModel.Initialize(detail.text);
       }
     }

@@ -16,7 +16,7 @@ namespace Dungeon
 		
 		public void AppendStores(List<ScriptableObject> stores)
 		{
-			LevelPlunder.Include include = m_scarce ? LevelPlunder.Include.INCLUDE_SCARCE : LevelPlunder.Include.STANDARD_FILTER;
+			LevelPlunder.Include include = m_scarce ? LevelPlunder.Include.SCARCE : LevelPlunder.Include.COMMON;
 			
 			// Each whole unit of chance is a guaranteed roll and a fractional remainder is a
 			// percentage roll, e.g. 2.5 gives two drops plus one at a 50% chance.

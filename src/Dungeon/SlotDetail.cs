@@ -123,7 +123,7 @@ namespace Dungeon
         //
         //  Gadget
         //
-        public void SetGadget(GadgetData gadget, IEnumerable<TraitTune> extraTraits, int condition)
+        public void SetGadget(GadgetData gadget, IEnumerable<TraitTune> extraTraits = null, int condition = 100)
         {
             if(gadget == null)
             {
@@ -155,7 +155,7 @@ namespace Dungeon
         //
         // Attack
         //
-        public void SetAttack(AssaultData assault, BoostData boost, CoolDown cool, int uses, int baseUses)
+        public void SetAttack(AssaultData assault, BoostData boost, CoolDown cool = CoolDown.SHOW, int uses = 0, int baseUses = 0)
         {
             // With no base uses the section is only worth showing when both assault and boost
             // exist; with base uses it is always written.

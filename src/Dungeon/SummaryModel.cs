@@ -127,7 +127,7 @@ namespace Dungeon
             // The primary item goes in the widget for the dominant hand, so a left-handed hero
             // shows PRIMARY in the left widget. RefreshSlot reuses the kind stored here, so the
             // mapping holds until Initialize runs again.
-            if (m_player.hand == Player.Hand.RIGHT_HAND)
+            if (m_player.hand == BipedModel.Hand.RIGHT)
             {
                 InitializeSlot(SlotData.Kind.PRIMARY, m_rightHand);
                 InitializeSlot(SlotData.Kind.OFF_HAND, m_leftHand);

@@ -302,7 +302,7 @@ namespace Dungeon
 		
 		private void SaveButtonHandler(SaveModel.Button button, int saveSlot, GameSave gameSave)
 		{
-			if (button == SaveModel.Button.MAIN)
+			if (button == SaveModel.Button.PLAY)
 			{
 				if (Master.instance.SetGameSave(saveSlot))
 				{

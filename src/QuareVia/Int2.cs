@@ -89,7 +89,7 @@ namespace QuareVia
 			return new Vector2(x, y);
 		}
 		
-		public Vector3 ToVector3(float z)
+		public Vector3 ToVector3(float z = 0)
 		{
 			return new Vector3(x, y, z);
 		}

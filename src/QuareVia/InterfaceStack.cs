@@ -25,6 +25,7 @@ public class InterfaceStack : MonoBehaviour {
     public enum PopupState {
         PUSH = 0,
         POP = 1,
+        CLOSE = POP,
         HIDE = 2,
         SHOW = 3,
     }

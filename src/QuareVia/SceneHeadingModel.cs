@@ -15,7 +15,7 @@ namespace QuareVia
 		/// <summary>
 		/// An empty heading hides this object, but the exit model is initialized either way.
 		/// </summary>
-		public void Initialize(string heading, SceneExitModel.CanExitCheck canExitCheck)
+		public void Initialize(string heading, SceneExitModel.CanExitCheck canExitCheck = null)
 		{
 			if (string.IsNullOrEmpty(heading))
 			{

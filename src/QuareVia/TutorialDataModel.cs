@@ -34,7 +34,7 @@ namespace QuareVia
 			}
 		}
 
-		public static bool StartTutorial(string tutorialName, TutorialModel.ExitHandler exitHandler)
+		public static bool StartTutorial(string tutorialName, TutorialModel.ExitHandler exitHandler = null)
 		{
 			if (s_instance == null)
 			{

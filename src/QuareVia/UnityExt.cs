@@ -2,12 +2,12 @@ using UnityEngine;
 
 namespace QuareVia
 {
-	public class UnityExt
+	public static class UnityExt
 	{
 		/// <summary>
 		/// Builds a rich-text colour tag with the colour as RRGGBBAA hex.
 		/// </summary>
-		public static string ColorText(string text, Color color)
+		public static string ColorText(this string text, Color color)
 		{
 			return string.Format("<color=#{0}{1}{2}{3}>{4}</color>", UnitToHex(color.r), UnitToHex(color.g), UnitToHex(color.b), UnitToHex(color.a), text);
 		}

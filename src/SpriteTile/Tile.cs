@@ -14,6 +14,12 @@ namespace SpriteTile
 	{
 		public const int FIXED_SET = 0;
 		public const int TRIGGERNUMBER = 256;
+		/// <summary>
+		/// Collider masks for SetCollider and SetColliderBlock, one bit a collider depth.
+		/// </summary>
+		public const int COLLIDER_WALL = GameScene.WALL_COLLIDER_MASK;
+		public const int COLLIDER_STASH = GameScene.STASH_COLLIDER_MASK;
+		public const int COLLIDER_DOOR = GameScene.DOOR_COLLIDER_MASK;
 
 		static TileCamera[] tileCameras;
 		static TileManager tileManager;
@@ -454,16 +460,24 @@ namespace SpriteTile
 			return(tileLayer.GetColliderCell(p.x, p.y));
 		}
 
-		public static void SetCollider(Int2 p, int depth, bool collider)
+		/// <summary>
+		/// mask holds one bit a collider depth, such as COLLIDER_DOOR | COLLIDER_STASH; each set
+		/// bit is written.
+		/// </summary>
+		public static void SetCollider(Int2 p, int mask, bool collider)
 		{
-			tileLayer.SetCollider(p.x, p.y, depth, collider);
+			for(int depth=0; depth<16; ++depth) {
+				if((mask & (1 << depth)) != 0) { tileLayer.SetCollider(p.x, p.y, depth, collider); }
+			}
 		}
 
-		public static void SetColliderBlock(Int2 p1, Int2 p2, int depth, bool collider)
+		public static void SetColliderBlock(Int2 p1, Int2 p2, int mask, bool collider)
 		{
 			Int2 thisP1, thisP2;
 			OrderP1P2(out thisP1, out thisP2, p1, p2, tileLayer.mapSize);
-			tileLayer.SetColliderBlock(thisP1, thisP2, depth, collider);
+			for(int depth=0; depth<16; ++depth) {
+				if((mask & (1 << depth)) != 0) { tileLayer.SetColliderBlock(thisP1, thisP2, depth, collider); }
+			}
 		}
 
 		//************************ COORD CONVERSION *****************************************/

@@ -1,0 +1,6 @@
+namespace QuareVia
+{
+	public class UpdateData
+	{
+	}
+}
