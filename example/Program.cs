@@ -47,8 +47,14 @@ public static class Program
 				}
 				else if (words[0] == "click")
 				{
-					EngineHost.ClickGui(line.Trim().Substring(5).Trim());
+					// A click that no button took in its frame touched nothing and is dropped.
+					string label = line.Trim().Substring(5).Trim();
+					EngineHost.ClickGui(label);
 					Frames(1);
+					if (EngineHost.ConsumeGuiClick(label))
+					{
+						Console.WriteLine("No button: " + label);
+					}
 				}
 				else
 				{
@@ -58,7 +64,8 @@ public static class Program
 			}
 			catch (Exception ex)
 			{
-				Console.WriteLine("Error: " + (ex is TargetInvocationException ? ex.InnerException : ex));
+				Exception cause = ex is TargetInvocationException ? ex.InnerException : ex;
+				Console.WriteLine("Error: " + cause.GetType().Name + ": " + cause.Message);
 			}
 		}
 	}
@@ -93,7 +100,8 @@ public static class Program
 	/// </summary>
 	static void Touch(string type, int n, string member, string[] args)
 	{
-		object target = n == 0 ? null : EngineHost.liveObjects.Where(o => o.GetType().Name == type).ElementAt(n - 1);
+		object target = n == 0 ? null : EngineHost.liveObjects.Where(o => o.GetType().Name == type).ElementAtOrDefault(n - 1)
+			?? throw new ArgumentException("no live " + type + " " + n);
 		Type t = target?.GetType() ?? AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => a.GetTypes()).First(x => x.Name == type);
 		BindingFlags flags = BindingFlags.Public | (target == null ? BindingFlags.Static : BindingFlags.Instance);
 		foreach (MethodInfo method in t.GetMethods(flags).Where(m => m.Name == member))

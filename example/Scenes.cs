@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -45,7 +46,7 @@ public static class Scenes
 			"m_emptyPotion", Resources.Load<PotionData>("Dungeon/Plunders/Potions/Potion"),
 			"m_emptyTreasure", Resources.Load<TreasureData>("Dungeon/Plunders/Treasures/Purse"),
 			"m_academyPotions", 3,
-			"m_monsterList", Resources.Load<MonsterList>("Dungeon/Monsters/MonsterList"),
+			"m_monsterList", Resources.LoadAll<MonsterList>(MonsterList.RESOURCE_FOLDER).FirstOrDefault(),
 			"m_defaultMaterial", Resources.Load<AspectAnimation>("Dungeon/Aspects/Anim/Default"),
 			"m_settingScene", "Setting", "m_storeScene", "Store", "m_gameScene", "Game",
 			"m_academyMapScene", "Academy", "m_defaultMapScene", "Map",
@@ -59,8 +60,8 @@ public static class Scenes
 			Tutorial("GameServices", "Leaderboards and achievements are on the title."),
 			Tutorial("RateUs", "Please rate the game.") });
 		Make<TipText>(null, "TipText", "m_textTips", new List<string> { "Potions restore health." });
-		Make<LevelPlunder>(null, "LevelPlunder", "m_valueCap", new List<int> { 100 },
-			"m_lists", new List<ScriptableObject>());
+		Make<LevelPlunder>(null, "LevelPlunder", "m_valueCap", new List<int> { 20, 40, 60, 80, 100, 150, 200, 300, 400, 600, 1000 },
+			"m_lists", PlunderLists());
 		Make<StartupScene>(null, "StartupScene", "m_nextScene", "Logo", "m_minSeconds", 0);
 	}
 
@@ -91,6 +92,16 @@ public static class Scenes
 			"m_newCharacterTutorial", "NewCharacter", "m_replayCharacterTutorial", "ReplayCharacter",
 			"m_deleteCharacterTutorial", "DeleteCharacter", "m_gameServicesTutorial", "GameServices",
 			"m_rateUsTutorial", "RateUs");
+	}
+
+	/// <summary>
+	/// The plunder lists (SlotListInterface assets) in the plunder folders, as the scenes list them.
+	/// </summary>
+	public static List<ScriptableObject> PlunderLists()
+	{
+		string[] folders = { ArmorList.RESOURCE_FOLDER, BootList.RESOURCE_FOLDER, HelmetList.RESOURCE_FOLDER, PrimaryList.RESOURCE_FOLDER,
+			OffHandList.RESOURCE_FOLDER, RingList.RESOURCE_FOLDER, ScrollList.RESOURCE_FOLDER };
+		return folders.SelectMany(folder => Resources.LoadAll<ScriptableObject>(folder)).Where(asset => asset is SlotListInterface).ToList();
 	}
 
 	/// <summary>
@@ -182,7 +193,7 @@ public static class Scenes
 		{
 			foreach (FieldInfo field in t.GetFields(FIELDS))
 			{
-				if (field.IsInitOnly || field.IsNotSerialized || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)))
+				if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), true)))
 				{
 					continue;
 				}
@@ -213,14 +224,14 @@ public static class Scenes
 					{
 						foreach (object item in (IList)value)
 						{
-							if (item != null && !(item is Object) && item.GetType().IsClass && item.GetType().IsDefined(typeof(SerializableAttribute), false))
+							if (item != null && !(item is Object) && item.GetType().Assembly == typeof(Master).Assembly && item.GetType().IsClass && item.GetType().IsDefined(typeof(SerializableAttribute), false))
 							{
 								Fill(item, parent, depth + 1);
 							}
 						}
 					}
 				}
-				else if (type.IsDefined(typeof(SerializableAttribute), false) && !type.IsPrimitive && !type.IsEnum && !typeof(Delegate).IsAssignableFrom(type))
+				else if (type.Assembly == typeof(Master).Assembly && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsEnum && !type.IsAbstract)
 				{
 					if (value == null)
 					{
@@ -241,8 +252,11 @@ public static class Scenes
 	{
 		if (!typeof(Component).IsAssignableFrom(type) && type != typeof(GameObject))
 		{
-			Object art = (Object)Activator.CreateInstance(type, true);
-			art.name = name;
+			Object art = type.GetConstructor(FIELDS & ~BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null) != null ? (Object)Activator.CreateInstance(type, true) : null;
+			if (art != null)
+			{
+				art.name = name;
+			}
 			return art;
 		}
 		GameObject go = new GameObject(name);

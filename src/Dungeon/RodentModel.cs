@@ -1,61 +1,9 @@
-using UnityEngine;
-
 namespace Dungeon
 {
 	/// <summary>
-	/// Sprite-based rodent monster model. Its parts take RodentSkin's sprites in order; Validate
-	/// reports the first missing part, the other calls dereference them without checks.
+	/// Sprite-based rodent monster model, skinned by a RodentSkin.
 	/// </summary>
-	public class RodentModel : AnimationModel
+	public class RodentModel : SpriteModel
 	{
-        [SerializeField][Header("Sprites")]
-        private SpriteRenderer[] m_parts;
-
-        public override bool Validate()
-        {
-            for (int i = 0; i < m_parts.Length; i++)
-            {
-                if (m_parts[i] == null)
-                {
-                    Debug.LogWarning("RodentModel " + name + " part " + i + " empty");
-                    return false;
-                }
-            }
-            return base.Validate();
-        }
-
-        public override void Blackout()
-        {
-            foreach (SpriteRenderer part in m_parts)
-            {
-                part.color = Color.black;
-            }
-        }
-
-        public void SetLayer(string layer)
-        {
-            foreach (SpriteRenderer part in m_parts)
-            {
-                part.sortingLayerName = layer;
-            }
-        }
-
-        /// <summary>
-        /// Sprites go to parts by index; parts beyond the skin's sprites keep theirs.
-        /// </summary>
-        public void SetSkin(RodentSkin skin)
-        {
-            if (skin == null)
-            {
-                Debug.LogError("RodentModel skin null");
-            }
-            else
-            {
-                for (int i = 0; i < m_parts.Length && i < skin.parts.Length; i++)
-                {
-                    m_parts[i].sprite = skin.parts[i];
-                }
-            }
-        }
 	}
 }

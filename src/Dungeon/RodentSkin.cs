@@ -1,16 +1,10 @@
-using UnityEngine;
-
 namespace Dungeon
 {
     /// <summary>
     /// Sprite set for a RodentModel, one sprite a part in the model's part order.
     /// </summary>
     [System.Serializable]
-    public class RodentSkin
+    public class RodentSkin : SpriteSkin
     {
-        [SerializeField]
-        private Sprite[] m_parts;
-
-        public Sprite[] parts { get { return m_parts; } }
     }
 }

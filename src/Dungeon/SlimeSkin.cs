@@ -1,16 +1,10 @@
-using UnityEngine;
-
 namespace Dungeon
 {
     /// <summary>
     /// Sprite set for a SlimeModel, one sprite a part in the model's part order.
     /// </summary>
     [System.Serializable]
-    public class SlimeSkin
+    public class SlimeSkin : SpriteSkin
     {
-        [SerializeField]
-        private Sprite[] m_parts;
-
-        public Sprite[] parts { get { return m_parts; } }
     }
 }
