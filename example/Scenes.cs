@@ -14,7 +14,7 @@ using Object = UnityEngine.Object;
 /// inspector would have set. Every serialized reference left null is filled the way a scene holds
 /// it, so a builder sets only the few real settings.
 /// </summary>
-public static class Scenes
+public static partial class Scenes
 {
 	const BindingFlags FIELDS = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
@@ -41,7 +41,9 @@ public static class Scenes
 			"m_aspectHealth", Resources.Load<AspectInfo>("Dungeon/Aspects/Health"),
 			"m_fighterData", Resources.Load<VocationData>("Dungeon/Characters/Vocations/Fighter"),
 			"m_wizardData", Resources.Load<VocationData>("Dungeon/Characters/Vocations/Wizard"),
-			"m_baseTunes", new List<TraitTune> { new TraitTune(TraitInfo.Kind.HEALTH, 10) },
+			"m_baseTunes", new List<TraitTune> { new TraitTune(TraitInfo.Kind.HEALTH, 10), new TraitTune(TraitInfo.Kind.SPEED, 10),
+				new TraitTune(TraitInfo.Kind.COMBAT, 10), new TraitTune(TraitInfo.Kind.AIM, 10), new TraitTune(TraitInfo.Kind.DEFENSE, 10),
+				new TraitTune(TraitInfo.Kind.MAGIC, 10), new TraitTune(TraitInfo.Kind.DISPEL, 10) },
 			"m_playerModel", Prefab(typeof(BipedModel), "PlayerModel", 0),
 			"m_emptyPotion", Resources.Load<PotionData>("Dungeon/Plunders/Potions/Potion"),
 			"m_emptyTreasure", Resources.Load<TreasureData>("Dungeon/Plunders/Treasures/Purse"),

@@ -78,6 +78,9 @@ namespace UnityEngine
             component.m_gameObject = this;
             m_components.Add(component);
             Serializer.FillDefaults(component, 0);
+            // A particle system always comes with its renderer.
+            if (component is ParticleSystem)
+                AddComponent(typeof(ParticleSystemRenderer));
             if (m_live && component is Behaviour behaviour)
             {
                 EngineHost.s_behaviours.Add(behaviour);
