@@ -27,6 +27,15 @@ public static partial class Scenes
 		EngineHost.RegisterScene("Logo", Logo);
 		EngineHost.RegisterScene("Intro", Intro);
 		EngineHost.RegisterScene("Title", Title);
+		EngineHost.RegisterScene("Character", Character);
+		EngineHost.RegisterScene("Academy", Academy);
+		EngineHost.RegisterScene("Map", Map);
+		EngineHost.RegisterScene("Store", Store);
+		EngineHost.RegisterScene("Plunder", PlunderFolio);
+		EngineHost.RegisterScene("Setting", Setting);
+		EngineHost.RegisterScene("Credits", Credits);
+		EngineHost.RegisterScene("Game", Game);
+		EngineHost.RegisterScene("Result", Result);
 	}
 
 	/// <summary>
@@ -52,16 +61,44 @@ public static partial class Scenes
 			"m_defaultMaterial", Resources.Load<AspectAnimation>("Dungeon/Aspects/Anim/Default"),
 			"m_settingScene", "Setting", "m_storeScene", "Store", "m_gameScene", "Game",
 			"m_academyMapScene", "Academy", "m_defaultMapScene", "Map",
-			"m_dungeonDoorSprites", new List<DungeonDoors> { new DungeonDoors() });
+			"m_dungeonDoorSprites", new List<DungeonDoors> { Doors(0), Doors(3) });
 		InterfaceStack stack = Make<InterfaceStack>(null, "InterfaceStack", "m_fadeDuration", 0.1f);
 		Get<Image>(stack, "m_transitionImage").gameObject.SetActive(false);
 		Make<TutorialDataModel>(stack.transform, "Tutorials", "m_tutorials", new List<TutorialData> {
-			Tutorial("NewCharacter", "Tap Create on an empty slot to make a new character."),
+			Tutorial("NewCharacter", "Welcome to the academy, where new heroes learn in its dungeons.", "Tap Create on an empty slot to make a new character."),
 			Tutorial("ReplayCharacter", "Tap a character to play on."),
 			Tutorial("DeleteCharacter", "Tap Delete to remove a character."),
 			Tutorial("GameServices", "Leaderboards and achievements are on the title."),
-			Tutorial("RateUs", "Please rate the game.") });
-		Make<TipText>(null, "TipText", "m_textTips", new List<string> { "Potions restore health." });
+			Tutorial("RateUs", "Please rate the game."),
+			Tutorial("StoreEquip", "Select an item you own and tap Equip to wear it."),
+			Tutorial("StoreReady", "Ready scrolls from the summary in the dungeon."),
+			Tutorial("DungeonMove", "Hold the joystick to walk."),
+			Tutorial("DungeonDoor", "Tap the action button to open the door."),
+			Tutorial("DungeonStash", "Tap the action button to open the chest."),
+			Tutorial("DungeonDropPlunder", "Walk onto plunder to pick it up."),
+			Tutorial("DungeonMonsterPlunder", "The monster dropped plunder."),
+			Tutorial("DungeonMonsterExperience", "Defeated monsters give experience."),
+			Tutorial("DungeonMonster", "Tap the action button to attack."),
+			Tutorial("DungeonManyTargets", "Tap the target button to pick another target."),
+			Tutorial("DungeonPickupTreasure", "Treasure adds to your gold."),
+			Tutorial("DungeonPickupPotion", "Potions heal you when health is low."),
+			Tutorial("DungeonPickupHelmet", "Wear helmets from the summary."),
+			Tutorial("DungeonPickupArmor", "Wear armor from the summary."),
+			Tutorial("DungeonPickupBoot", "Wear boots from the summary."),
+			Tutorial("DungeonPickupRing", "Wear rings from the summary."),
+			Tutorial("DungeonPickupScroll", "Ready scrolls from the summary."),
+			Tutorial("DungeonPickupPrimary", "Hold weapons from the summary."),
+			Tutorial("DungeonPickupOffHand", "Hold shields and bows from the summary."),
+			Tutorial("DungeonDropKey", "The dungeon key! Walk onto it."),
+			Tutorial("DungeonPickupKey", "With the key, tap Exit to save and leave."),
+			Tutorial("DungeonMiniMap", "The map shows the places you have seen."),
+			Tutorial("DungeonSummary", "The summary shows your gear and skills."),
+			Tutorial("DungeonLevelUp", "You gained a level."),
+			Tutorial("DungeonLowHealth", "Your health is low."),
+			Tutorial("DungeonOngoing", "Effects show under your health."),
+			Tutorial("DungeonDefeat", "Defeated! Nothing found in the dungeon is kept.") });
+		Make<TipText>(null, "TipText", "m_textTips", new List<string> { "Potions restore health.",
+			"Find the dungeon key and exit with it to save your progress.", "Sell what you do not need at the store." });
 		Make<LevelPlunder>(null, "LevelPlunder", "m_valueCap", new List<int> { 20, 40, 60, 80, 100, 150, 200, 300, 400, 600, 1000 },
 			"m_lists", PlunderLists());
 		Make<StartupScene>(null, "StartupScene", "m_nextScene", "Logo", "m_minSeconds", 0);
@@ -94,6 +131,7 @@ public static partial class Scenes
 			"m_newCharacterTutorial", "NewCharacter", "m_replayCharacterTutorial", "ReplayCharacter",
 			"m_deleteCharacterTutorial", "DeleteCharacter", "m_gameServicesTutorial", "GameServices",
 			"m_rateUsTutorial", "RateUs");
+		Make<SettingsModel>(title.transform, "Settings");
 	}
 
 	/// <summary>
@@ -165,17 +203,25 @@ public static partial class Scenes
 		throw new MissingFieldException(type.Name, name);
 	}
 
-	static TutorialData Tutorial(string name, string text)
+	/// <summary>
+	/// A tutorial of plain text steps, each ending when the player closes it.
+	/// </summary>
+	static TutorialData Tutorial(string name, params string[] texts)
 	{
-		TutorialStep step = new TutorialStep();
-		Set(step, "m_text", text);
-		Set(step, "m_endOnHide", true);
-		object skips = new TutorialSkipData();
-		Set(skips, "m_skipBottom", true);
-		Set(step, "m_activeSkips", skips);
+		List<TutorialStep> steps = new List<TutorialStep>();
+		foreach (string text in texts)
+		{
+			TutorialStep step = new TutorialStep();
+			Set(step, "m_text", text);
+			Set(step, "m_endOnHide", true);
+			object skips = new TutorialSkipData();
+			Set(skips, "m_skipBottom", true);
+			Set(step, "m_activeSkips", skips);
+			steps.Add(step);
+		}
 		TutorialData tutorial = new TutorialData();
 		Set(tutorial, "m_name", name);
-		Set(tutorial, "m_steps", new List<TutorialStep> { step });
+		Set(tutorial, "m_steps", steps);
 		return tutorial;
 	}
 

@@ -1,6 +1,9 @@
 // Stand-in for the mobile plug-in's billing (UM_InAppPurchaseManager and its results): one product, never paid unless a test says so.
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+
+[assembly: InternalsVisibleTo("Game.Tests")]
 
 public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager>
 {
@@ -44,9 +47,9 @@ public class UM_InAppPurchaseManager : SA_Singleton<UM_InAppPurchaseManager>
     }
 
     /// <summary>
-    /// For tests only: the store answers that id was paid for. Nothing in the game or host calls it.
+    /// For tests only (visible to the test assembly alone): the store answers that id was paid for.
     /// </summary>
-    public void SetPurchasedForTest(string id)
+    internal void SetPurchasedForTest(string id)
     {
         m_paid.Add(id);
     }
