@@ -68,6 +68,8 @@ public static class Program
 				Console.WriteLine("Error: " + cause.GetType().Name + ": " + cause.Message);
 			}
 		}
+		// The player writes the prefs when the application quits.
+		PlayerPrefs.Save();
 	}
 
 	static void Frames(int count)

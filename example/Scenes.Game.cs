@@ -1,7 +1,10 @@
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using QuareVia;
 using Dungeon;
+using FunSound;
 
 public static partial class Scenes
 {
@@ -27,12 +30,12 @@ public static partial class Scenes
 			readySlots[i] = (ReadySlotModels)slot;
 		}
 		MenuModel menu = Make<MenuModel>(game.transform, "Menu", "m_mapModel", map, "m_readyModels", ready);
-		Set(menu, "m_rectSwaps", new[] { menu.GetComponent<RectTransform>() });
+		Set(menu, "m_rectSwaps", new[] { Make<RectTransform>(menu.transform, "Side") });
 		ChooserModel chooser = Make<ChooserModel>(game.transform, "Chooser");
 		SummaryModel summary = Make<SummaryModel>(game.transform, "Summary", "m_readyModels", readySlots, "m_chooserModel", chooser);
 		chooser.gameObject.SetActive(false);
 		summary.gameObject.SetActive(false);
-		Add<GameScene>(game, "m_mapCamera", camera, "m_mapModel", map, "m_menuModel", menu, "m_chooserModel", chooser,
+		GameScene scene = Add<GameScene>(game, "m_mapCamera", camera, "m_mapModel", map, "m_menuModel", menu, "m_chooserModel", chooser,
 			"m_summaryModel", summary,
 			"m_fadeDuration", 0.5f, "m_saveExit", "Result",
 			"m_moveTutorial", "DungeonMove", "m_doorTutorial", "DungeonDoor", "m_stashTutorial", "DungeonStash",
@@ -47,6 +50,12 @@ public static partial class Scenes
 			"m_dropKeyTutorial", "DungeonDropKey", "m_pickupKeyTutorial", "DungeonPickupKey",
 			"m_miniMapTutorial", "DungeonMiniMap", "m_summaryTutorial", "DungeonSummary", "m_levelUpTutorial", "DungeonLevelUp",
 			"m_lowHealthTutorial", "DungeonLowHealth", "m_ongoingTutorial", "DungeonOngoing", "m_defeatTutorial", "DungeonDefeat");
+		Tutorials(game.transform);
+		// Each game sound a blank clip.
+		foreach (FieldInfo field in typeof(GameScene).GetFields(FIELDS).Where(field => field.FieldType == typeof(SoundClip)))
+		{
+			field.SetValue(scene, ScriptableObject.CreateInstance<SoundClip>());
+		}
 	}
 
 	/// <summary>

@@ -1,4 +1,6 @@
 using UnityEngine;
+using UnityEngine.UI;
+using QuareVia;
 using Dungeon;
 
 public static partial class Scenes
@@ -8,8 +10,10 @@ public static partial class Scenes
 	/// </summary>
 	public static void Store()
 	{
-		Rows(Make<StoreScene>(null, "StoreScene", "m_lists", PlunderLists(),
-			"m_storeEquipTutorial", "StoreEquip", "m_storeReadyTutorial", "StoreReady"));
+		StoreScene store = Make<StoreScene>(null, "StoreScene", "m_lists", PlunderLists(),
+			"m_storeEquipTutorial", "StoreEquip", "m_storeReadyTutorial", "StoreReady");
+		Tutorials(store.transform);
+		Rows(store);
 	}
 
 	/// <summary>
@@ -22,7 +26,7 @@ public static partial class Scenes
 
 	/// <summary>
 	/// The list and item rows are UI prefabs placed by their own RectTransform, whose height sets
-	/// the row pitch.
+	/// the row pitch. An item's action text is on its action button, and hides with it.
 	/// </summary>
 	static void Rows(Component scene)
 	{
@@ -31,5 +35,7 @@ public static partial class Scenes
 			Component prefab = Get<Component>(scene, row);
 			Set(prefab, "m_rectTransform", prefab.gameObject.AddComponent<RectTransform>());
 		}
+		SlotItemModel item = Get<SlotItemModel>(scene, "m_itemPrefab");
+		Get<Text>(item, "m_actionButtonText").transform.SetParent(Get<InputButton>(item, "m_actionButton").transform, false);
 	}
 }

@@ -64,39 +64,7 @@ public static partial class Scenes
 			"m_dungeonDoorSprites", new List<DungeonDoors> { Doors(0), Doors(3) });
 		InterfaceStack stack = Make<InterfaceStack>(null, "InterfaceStack", "m_fadeDuration", 0.1f);
 		Get<Image>(stack, "m_transitionImage").gameObject.SetActive(false);
-		Make<TutorialDataModel>(stack.transform, "Tutorials", "m_tutorials", new List<TutorialData> {
-			Tutorial("NewCharacter", "Welcome to the academy, where new heroes learn in its dungeons.", "Tap Create on an empty slot to make a new character."),
-			Tutorial("ReplayCharacter", "Tap a character to play on."),
-			Tutorial("DeleteCharacter", "Tap Delete to remove a character."),
-			Tutorial("GameServices", "Leaderboards and achievements are on the title."),
-			Tutorial("RateUs", "Please rate the game."),
-			Tutorial("StoreEquip", "Select an item you own and tap Equip to wear it."),
-			Tutorial("StoreReady", "Ready scrolls from the summary in the dungeon."),
-			Tutorial("DungeonMove", "Hold the joystick to walk."),
-			Tutorial("DungeonDoor", "Tap the action button to open the door."),
-			Tutorial("DungeonStash", "Tap the action button to open the chest."),
-			Tutorial("DungeonDropPlunder", "Walk onto plunder to pick it up."),
-			Tutorial("DungeonMonsterPlunder", "The monster dropped plunder."),
-			Tutorial("DungeonMonsterExperience", "Defeated monsters give experience."),
-			Tutorial("DungeonMonster", "Tap the action button to attack."),
-			Tutorial("DungeonManyTargets", "Tap the target button to pick another target."),
-			Tutorial("DungeonPickupTreasure", "Treasure adds to your gold."),
-			Tutorial("DungeonPickupPotion", "Potions heal you when health is low."),
-			Tutorial("DungeonPickupHelmet", "Wear helmets from the summary."),
-			Tutorial("DungeonPickupArmor", "Wear armor from the summary."),
-			Tutorial("DungeonPickupBoot", "Wear boots from the summary."),
-			Tutorial("DungeonPickupRing", "Wear rings from the summary."),
-			Tutorial("DungeonPickupScroll", "Ready scrolls from the summary."),
-			Tutorial("DungeonPickupPrimary", "Hold weapons from the summary."),
-			Tutorial("DungeonPickupOffHand", "Hold shields and bows from the summary."),
-			Tutorial("DungeonDropKey", "The dungeon key! Walk onto it."),
-			Tutorial("DungeonPickupKey", "With the key, tap Exit to save and leave."),
-			Tutorial("DungeonMiniMap", "The map shows the places you have seen."),
-			Tutorial("DungeonSummary", "The summary shows your gear and skills."),
-			Tutorial("DungeonLevelUp", "You gained a level."),
-			Tutorial("DungeonLowHealth", "Your health is low."),
-			Tutorial("DungeonOngoing", "Effects show under your health."),
-			Tutorial("DungeonDefeat", "Defeated! Nothing found in the dungeon is kept.") });
+		Tutorials(stack.transform);
 		Make<TipText>(null, "TipText", "m_textTips", new List<string> { "Potions restore health.",
 			"Find the dungeon key and exit with it to save your progress.", "Sell what you do not need at the store." });
 		Make<LevelPlunder>(null, "LevelPlunder", "m_valueCap", new List<int> { 20, 40, 60, 80, 100, 150, 200, 300, 400, 600, 1000 },
@@ -126,6 +94,7 @@ public static partial class Scenes
 		{
 			saves[i] = Make<SaveModel>(title.transform, "Save" + i);
 		}
+		Tutorials(title.transform);
 		Add<TitleScene>(title, "m_saveModels", saves,
 			"m_characterScene", "Character", "m_plunderScene", "Plunder", "m_monsterScene", "Monster",
 			"m_newCharacterTutorial", "NewCharacter", "m_replayCharacterTutorial", "ReplayCharacter",
@@ -201,6 +170,48 @@ public static partial class Scenes
 			}
 		}
 		throw new MissingFieldException(type.Name, name);
+	}
+
+	/// <summary>
+	/// The game's tutorials. A tutorial runs once for each TutorialDataModel that holds it, and the
+	/// last model made registers, so every scene that starts tutorials holds its own, fresh, as
+	/// each scene file would.
+	/// </summary>
+	public static TutorialDataModel Tutorials(Transform parent)
+	{
+		return Make<TutorialDataModel>(parent, "Tutorials", "m_tutorials", new List<TutorialData> {
+			Tutorial("NewCharacter", "Welcome to the academy, where new heroes learn in its dungeons.", "Tap Create on an empty slot to make a new character."),
+			Tutorial("ReplayCharacter", "Tap a character to play on."),
+			Tutorial("DeleteCharacter", "Tap Delete to remove a character."),
+			Tutorial("GameServices", "Leaderboards and achievements are on the title."),
+			Tutorial("RateUs", "Please rate the game."),
+			Tutorial("StoreEquip", "Select an item you own and tap Equip to wear it."),
+			Tutorial("StoreReady", "Ready scrolls from the summary in the dungeon."),
+			Tutorial("DungeonMove", "Hold the joystick to walk."),
+			Tutorial("DungeonDoor", "Tap the action button to open the door."),
+			Tutorial("DungeonStash", "Tap the action button to open the chest."),
+			Tutorial("DungeonDropPlunder", "Walk onto plunder to pick it up."),
+			Tutorial("DungeonMonsterPlunder", "The monster dropped plunder."),
+			Tutorial("DungeonMonsterExperience", "Defeated monsters give experience."),
+			Tutorial("DungeonMonster", "Tap the action button to attack."),
+			Tutorial("DungeonManyTargets", "Tap the target button to pick another target."),
+			Tutorial("DungeonPickupTreasure", "Treasure adds to your gold."),
+			Tutorial("DungeonPickupPotion", "Potions heal you when health is low."),
+			Tutorial("DungeonPickupHelmet", "Wear helmets from the summary."),
+			Tutorial("DungeonPickupArmor", "Wear armor from the summary."),
+			Tutorial("DungeonPickupBoot", "Wear boots from the summary."),
+			Tutorial("DungeonPickupRing", "Wear rings from the summary."),
+			Tutorial("DungeonPickupScroll", "Ready scrolls from the summary."),
+			Tutorial("DungeonPickupPrimary", "Hold weapons from the summary."),
+			Tutorial("DungeonPickupOffHand", "Hold shields and bows from the summary."),
+			Tutorial("DungeonDropKey", "The dungeon key! Walk onto it."),
+			Tutorial("DungeonPickupKey", "With the key, tap Exit to save and leave."),
+			Tutorial("DungeonMiniMap", "The map shows the places you have seen."),
+			Tutorial("DungeonSummary", "The summary shows your gear and skills."),
+			Tutorial("DungeonLevelUp", "You gained a level."),
+			Tutorial("DungeonLowHealth", "Your health is low."),
+			Tutorial("DungeonOngoing", "Effects show under your health."),
+			Tutorial("DungeonDefeat", "Defeated! Nothing found in the dungeon is kept.") });
 	}
 
 	/// <summary>

@@ -206,7 +206,7 @@ namespace Dungeon
             }
             else if (potionPlunder.uses < 1 && treasurePlunder.convertedGold > 0)
             {
-                zeroPotions = true;
+                warning = zeroPotions = true;
             }
             return warning;
         }
