@@ -11,7 +11,7 @@ public static partial class Scenes
 	{
 		CharacterScene scene = Make<CharacterScene>(null, "CharacterScene",
 			"m_sexes", new[] { Characteristic("Male"), Characteristic("Female") },
-			"m_hands", new[] { Characteristic("Right Handed"), Characteristic("Left Handed") });
+			"m_hands", new[] { Characteristic("Right Handed"), Characteristic("Left Handed") }, "m_startGold", 100);
 		// A picker's item is a UI prefab: its RectTransform's height sets the item pitch.
 		foreach (string list in new[] { "m_lineageList", "m_vocationList", "m_sexList", "m_handList" })
 		{

@@ -33,6 +33,9 @@ namespace Dungeon
 		private CharacteristicData[] m_sexes;
 		[SerializeField]
 		private CharacteristicData[] m_hands;
+		[Header("New character")]
+		[SerializeField]
+		private int m_startGold;
 		private static int s_saveSlot;
 		private List<LineageData> m_lineages;
 		private List<VocationData> m_vocations;
@@ -70,9 +73,9 @@ namespace Dungeon
 
 		public void ButtonAccept()
 		{
-			// A new character starts at level 0 with no gold, before the academy.
+			// A new character starts at level 0, before the academy, with the scene's starting gold.
 			if (Master.instance.CreateGameSave(s_saveSlot, m_name, 0, m_lineages[m_lineageList.selection], m_vocations[m_vocationList.selection],
-			                                   (BipedModel.Sex)m_sexList.selection, (BipedModel.Hand)m_handList.selection, 0))
+			                                   (BipedModel.Sex)m_sexList.selection, (BipedModel.Hand)m_handList.selection, m_startGold))
 			{
 				Master.instance.WriteGameSave();
 				InterfaceStack.ReplaceScene(Master.instance.GetLastMapSave());
