@@ -178,6 +178,11 @@ namespace Game.Tests
 
 			result.ButtonDone();
 			RunUntil(() => Scene == "Academy" && !InterfaceStack.inTransition);
+			// The map shows the stars, and the next lesson opens.
+			DungeonView[] views = Object.FindObjectsOfType(typeof(DungeonModel)).Cast<DungeonModel>().OrderBy(model => model.name).Select(model => Scenes.Get<DungeonView>(model, "m_view")).ToArray();
+			Assert.All(new[] { "m_star1", "m_star2", "m_star3" }, star => Assert.Same(Master.instance.mapStarOnSprite, Scenes.Get<Image>(views[0], star).sprite));
+			Assert.True(Scenes.Get<int>(views[1], "m_needLevel") < 0);
+			Assert.True(Scenes.Get<int>(views[2], "m_needLevel") >= 0);
 		}
 
 		[Fact]
