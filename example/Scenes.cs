@@ -53,7 +53,7 @@ public static partial class Scenes
 			"m_baseTunes", new List<TraitTune> { new TraitTune(TraitInfo.Kind.HEALTH, 10), new TraitTune(TraitInfo.Kind.SPEED, 10),
 				new TraitTune(TraitInfo.Kind.COMBAT, 10), new TraitTune(TraitInfo.Kind.AIM, 10), new TraitTune(TraitInfo.Kind.DEFENSE, 10),
 				new TraitTune(TraitInfo.Kind.MAGIC, 10), new TraitTune(TraitInfo.Kind.DISPEL, 10) },
-			"m_playerModel", Prefab(typeof(BipedModel), "PlayerModel", 0),
+			"m_playerModel", Prefab(typeof(BipedModel), "PlayerModel", 0), "m_hitPrefab", HitPrefab(),
 			"m_emptyPotion", Resources.Load<PotionData>("Dungeon/Plunders/Potions/Potion"),
 			"m_emptyTreasure", Resources.Load<TreasureData>("Dungeon/Plunders/Treasures/Purse"),
 			"m_academyPotions", 3,

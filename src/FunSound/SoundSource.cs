@@ -11,9 +11,6 @@ namespace FunSound
 		private AudioClip m_clip;
 		private float m_volumeScale;
 
-		public AudioClip clip { get { return m_clip; } }
-		public float volumeScale { get { return m_volumeScale; } }
-
 		public void Play(AudioClip clip)
 		{
 			Play(clip, 1f);

@@ -20,18 +20,5 @@ namespace QuareVia
 		{
 			m_uiToggle.isOn = isOn;
 		}
-
-		/// <summary>
-		/// A press as a touch makes it: refused while the toggle is not interactable or the gate
-		/// is closed, else flips the state, plays the click sound and reports the use.
-		/// </summary>
-		public void Click()
-		{
-			if (m_uiToggle.interactable && accepted)
-			{
-				m_uiToggle.isOn = !m_uiToggle.isOn;
-				Used();
-			}
-		}
 	}
 }

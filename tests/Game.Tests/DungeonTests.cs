@@ -98,17 +98,20 @@ namespace Game.Tests
 
 		static List<Drop> Drops => (List<Drop>)typeof(Drop).GetField("s_drops", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 
-		/// <summary>Opens the door, then each chest, walking onto what drops.</summary>
+		/// <summary>Opens the door, fights the monster, opens each chest, then walks onto what dropped.</summary>
 		static void OpenEverything()
 		{
 			Door door = Doors[0];
 			WalkTo(cell => cell.SquareDistanceTo(door.mapPosition) <= 1);
 			Action();
+			CombatTests.Fight();
 			foreach (Stash stash in Stash.stashes.ToList())
 			{
 				WalkTo(cell => cell.SquareDistanceTo(stash.mapPosition) <= 2);
 				Action();
-				Int2 drop = Drops.Last().mapPosition;
+			}
+			foreach (Int2 drop in Drops.ConvertAll(d => d.mapPosition))
+			{
 				WalkTo(cell => cell == drop);
 			}
 		}
