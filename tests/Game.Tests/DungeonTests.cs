@@ -40,7 +40,7 @@ namespace Game.Tests
 			EngineHost.RunFrames(5);
 		}
 
-		/// <summary>One step by the joystick: held for a frame, let go, then the step ends.</summary>
+		/// <summary>One step by the joystick: held for a frame, let go, then the step ends or is blocked.</summary>
 		static void Step(Int2 dir)
 		{
 			InputJoystick joystick = (InputJoystick)Object.FindObjectOfType(typeof(InputJoystick));
@@ -49,12 +49,16 @@ namespace Game.Tests
 				: dir == Int2.LEFT ? InputJoystick.Direction.L : InputJoystick.Direction.R;
 			EngineHost.Frame();
 			joystick.direction = InputJoystick.Direction.NONE;
-			RunUntil(() => Hero.mapPosition == from + dir, 60);
+			// A monster may step into the way: then the step is given up.
+			for (int i = 0; i < 60 && Hero.mapPosition != from + dir; ++i)
+			{
+				EngineHost.Frame();
+			}
 			EngineHost.RunFrames(3);
 		}
 
-		/// <summary>Walks the shortest open way to the nearest cell that passes the test.</summary>
-		static void WalkTo(System.Func<Int2, bool> goal)
+		/// <summary>Walks the shortest open way to the nearest cell that passes the test, a step at a time if asked.</summary>
+		static void WalkTo(System.Func<Int2, bool> goal, int steps = int.MaxValue)
 		{
 			Int2[] dirs = { Int2.UP, Int2.DOWN, Int2.LEFT, Int2.RIGHT };
 			Dictionary<Int2, Int2> from = new Dictionary<Int2, Int2> { { Hero.mapPosition, Hero.mapPosition } };
@@ -78,7 +82,7 @@ namespace Game.Tests
 			{
 				path.Insert(0, cell);
 			}
-			foreach (Int2 next in path)
+			foreach (Int2 next in path.Take(steps))
 			{
 				Step(next + -Hero.mapPosition);
 			}
@@ -104,7 +108,7 @@ namespace Game.Tests
 			Door door = Doors[0];
 			WalkTo(cell => cell.SquareDistanceTo(door.mapPosition) <= 1);
 			Action();
-			CombatTests.Fight();
+			Fight();
 			foreach (Stash stash in Stash.stashes.ToList())
 			{
 				WalkTo(cell => cell.SquareDistanceTo(stash.mapPosition) <= 2);
@@ -218,6 +222,34 @@ namespace Game.Tests
 			Assert.Equal(5, PlayerPrefs.GetInt(MapModel.ZOOM_PREF_KEY));
 			Assert.Equal(0.25f, PlayerPrefs.GetFloat("VolumeSound"));
 			Assert.Equal(1, PlayerPrefs.GetInt(MenuModel.MENU_SWAP_PREF_KEY));
+		}
+
+		/// <summary>Walks up to each monster, which may come on too, and attacks until it dies; some attacks miss.</summary>
+		static void Fight()
+		{
+			for (int i = 0; i < 100 && Monster.monsters.Count > 0; ++i)
+			{
+				Monster monster = Monster.monsters[0];
+				if (Hero.mapPosition.SquareDistanceTo(monster.mapPosition) > 1)
+					WalkTo(cell => cell.SquareDistanceTo(monster.mapPosition) <= 1, 1);
+				else
+					Action();
+			}
+		}
+
+		[Fact]
+		public void TheActionButtonAttacksTheMonsterUntilItDiesAndGivesExperience()
+		{
+			EnterAcademy1();
+			Monster monster = Assert.Single(Monster.monsters);
+			int before = Hero.experience;
+			Door door = Doors[0];
+			WalkTo(cell => cell.SquareDistanceTo(door.mapPosition) <= 1);
+			Action();
+			Fight();
+			Assert.Empty(Monster.monsters);
+			Assert.True(Hero.experience > before);
+			Assert.Equal(1, Master.instance.GetFolioMonster(Scenes.Get<MonsterInterface>(monster, "m_monsterInterface")).allVictories);
 		}
 	}
 }
