@@ -32,7 +32,9 @@ public static partial class Scenes
 		MenuModel menu = Make<MenuModel>(game.transform, "Menu", "m_mapModel", map, "m_readyModels", ready);
 		Set(menu, "m_rectSwaps", new[] { Make<RectTransform>(menu.transform, "Side") });
 		ChooserModel chooser = Make<ChooserModel>(game.transform, "Chooser");
-		SummaryModel summary = Make<SummaryModel>(game.transform, "Summary", "m_readyModels", readySlots, "m_chooserModel", chooser);
+		RectPrefab(chooser, "m_slotPrefab");
+		SummaryModel summary = Make<SummaryModel>(game.transform, "Summary", "m_readyModels", readySlots, "m_chooserModel", chooser,
+			"m_confirmPopup", Part(typeof(PopupOneModel), game.transform, "SummaryPopup", 0));
 		chooser.gameObject.SetActive(false);
 		summary.gameObject.SetActive(false);
 		GameScene scene = Add<GameScene>(game, "m_mapCamera", camera, "m_mapModel", map, "m_menuModel", menu, "m_chooserModel", chooser,

@@ -32,6 +32,7 @@ public static partial class Scenes
 		EngineHost.RegisterScene("Map", Map);
 		EngineHost.RegisterScene("Store", Store);
 		EngineHost.RegisterScene("Plunder", PlunderFolio);
+		EngineHost.RegisterScene("Monster", MonsterFolio);
 		EngineHost.RegisterScene("Setting", Setting);
 		EngineHost.RegisterScene("Credits", Credits);
 		EngineHost.RegisterScene("Game", Game);
@@ -209,6 +210,8 @@ public static partial class Scenes
 			Tutorial("DungeonMiniMap", "The map shows the places you have seen."),
 			Tutorial("DungeonSummary", "The summary shows your gear and skills."),
 			Tutorial("DungeonLevelUp", "You gained a level."),
+			Tutorial("ShowWeakSkills", "New weak skills are readied from the summary."),
+			Tutorial("ShowStrongSkills", "New strong skills are readied from the summary."),
 			Tutorial("DungeonLowHealth", "Your health is low."),
 			Tutorial("DungeonOngoing", "Effects show under your health."),
 			Tutorial("DungeonDefeat", "Defeated! Nothing found in the dungeon is kept.") });

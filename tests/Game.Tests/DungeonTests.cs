@@ -16,16 +16,16 @@ namespace Game.Tests
 	{
 		const ushort BLOCKING = 8223;
 
-		static string Scene => SceneManager.GetActiveScene().name;
-		static GameScene Game => GameScene.instance;
-		static Player Hero => GameScene.instance.player;
-		static T Part<T>(string field) => Scenes.Get<T>(GameScene.instance, field);
-		static List<Door> Doors => (List<Door>)typeof(Door).GetField("s_doors", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+		internal static string Scene => SceneManager.GetActiveScene().name;
+		internal static GameScene Game => GameScene.instance;
+		internal static Player Hero => GameScene.instance.player;
+		internal static T Part<T>(string field) => Scenes.Get<T>(GameScene.instance, field);
+		internal static List<Door> Doors => (List<Door>)typeof(Door).GetField("s_doors", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 
 		/// <summary>
 		/// From the title: a new character in slot 0, its map, then the first academy dungeon's door.
 		/// </summary>
-		static void EnterAcademy1()
+		internal static void EnterAcademy1()
 		{
 			StartGame();
 			RunUntil(() => Scene == "Title" && !InterfaceStack.inTransition);
@@ -41,7 +41,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>One step by the joystick: held for a frame, let go, then the step ends or is blocked.</summary>
-		static void Step(Int2 dir)
+		internal static void Step(Int2 dir)
 		{
 			InputJoystick joystick = (InputJoystick)Object.FindObjectOfType(typeof(InputJoystick));
 			Int2 from = Hero.mapPosition;
@@ -58,7 +58,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Walks the shortest open way to the nearest cell that passes the test, a step at a time if asked.</summary>
-		static void WalkTo(System.Func<Int2, bool> goal, int steps = int.MaxValue)
+		internal static void WalkTo(System.Func<Int2, bool> goal, int steps = int.MaxValue)
 		{
 			Int2[] dirs = { Int2.UP, Int2.DOWN, Int2.LEFT, Int2.RIGHT };
 			Dictionary<Int2, Int2> from = new Dictionary<Int2, Int2> { { Hero.mapPosition, Hero.mapPosition } };
@@ -89,7 +89,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>A tap on the main action button.</summary>
-		static void Action()
+		internal static void Action()
 		{
 			ActionButtonModel action = Scenes.Get<ActionButtonModel>(Part<MenuModel>("m_menuModel"), "m_actionModel");
 			action.ButtonEnter(null);
@@ -103,7 +103,7 @@ namespace Game.Tests
 		static List<Drop> Drops => (List<Drop>)typeof(Drop).GetField("s_drops", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 
 		/// <summary>Opens the door, fights the monster, opens each chest, then walks onto what dropped.</summary>
-		static void OpenEverything()
+		internal static void OpenEverything()
 		{
 			Door door = Doors[0];
 			WalkTo(cell => cell.SquareDistanceTo(door.mapPosition) <= 1);
@@ -120,7 +120,7 @@ namespace Game.Tests
 			}
 		}
 
-		static string Save => File.ReadAllText(Path.Combine(UnityEngine.Application.persistentDataPath, "save_0.txt"));
+		internal static string Save => File.ReadAllText(Path.Combine(UnityEngine.Application.persistentDataPath, "save_0.txt"));
 
 		[Fact]
 		public void EnteringADungeonPlacesThePlayerOnTheStartCellAndShowsTheHud()
@@ -225,7 +225,7 @@ namespace Game.Tests
 		}
 
 		/// <summary>Walks up to each monster, which may come on too, and attacks until it dies; some attacks miss.</summary>
-		static void Fight()
+		internal static void Fight()
 		{
 			for (int i = 0; i < 100 && Monster.monsters.Count > 0; ++i)
 			{
