@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 
 /// <summary>
 /// The engine host's part: loads the first scene, runs frames and turns each input line into a
-/// player's touch. Commands: "Type N Member [args]" (N = 0 for a static member), "wait N",
+/// player's touch. Commands: "Type N Member [args]" (N = 0 for a static member; "null" an empty argument), "wait N",
 /// "screen", "click Label", "quit".
 /// </summary>
 public static class Program
@@ -134,6 +134,6 @@ public static class Program
 
 	static object Arg(string s, Type type)
 	{
-		return type.IsEnum ? Enum.Parse(type, s, true) : Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
+		return s == "null" && !type.IsValueType ? null : type.IsEnum ? Enum.Parse(type, s, true) : Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
 	}
 }
