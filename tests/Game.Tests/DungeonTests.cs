@@ -25,13 +25,13 @@ namespace Game.Tests
 		/// <summary>
 		/// From the title: a new character in slot 0, its map, then the first academy dungeon's door.
 		/// </summary>
-		internal static void EnterAcademy1()
+		internal static void EnterAcademy1(int vocation = 0)
 		{
 			StartGame();
 			RunUntil(() => Scene == "Title" && !InterfaceStack.inTransition);
 			InterfaceStack.SetTutorialDisable(true);
 			Master.instance.CreateGameSave(0, "Ann", 0, LineageData.GetLineages(LineageData.Scope.PLAYER)[0],
-				VocationData.GetVocations()[0], BipedModel.Sex.FEMALE, BipedModel.Hand.RIGHT, 0);
+				VocationData.GetVocations()[vocation], BipedModel.Sex.FEMALE, BipedModel.Hand.RIGHT, 0);
 			Master.instance.SetGameSave(0);
 			InterfaceStack.PushScene(Master.instance.GetLastMapSave());
 			RunUntil(() => Scene == "Academy" && !InterfaceStack.inTransition);
