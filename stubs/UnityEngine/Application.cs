@@ -61,7 +61,7 @@ namespace UnityEngine
                         string[] part = line.Split('\t', 3);
                         if (part.Length == 3)
                             s_values[part[0]] = part[1] == "int" ? int.Parse(part[2], CultureInfo.InvariantCulture)
-                                : part[1] == "float" ? float.Parse(part[2], CultureInfo.InvariantCulture) : (object)part[2];
+                                : (object)float.Parse(part[2], CultureInfo.InvariantCulture);
                     }
                 }
                 return s_values;
@@ -98,32 +98,11 @@ namespace UnityEngine
             values[key] = value;
         }
 
-        public static string GetString(string key, string defaultValue = "")
-        {
-            object value;
-            return values.TryGetValue(key, out value) && value is string found ? found : defaultValue;
-        }
-
-        public static void SetString(string key, string value)
-        {
-            values[key] = value;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            values.Remove(key);
-        }
-
         public static void Save()
         {
             List<string> lines = new List<string>();
             foreach (KeyValuePair<string, object> pair in values)
-                lines.Add(pair.Key + "\t" + (pair.Value is int ? "int" : pair.Value is float ? "float" : "string") + "\t"
+                lines.Add(pair.Key + "\t" + (pair.Value is int ? "int" : "float") + "\t"
                     + Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
             File.WriteAllLines(file, lines);
         }
@@ -149,15 +128,6 @@ namespace UnityEngine
             get { return EngineHost.s_time; }
         }
 
-        public static float realtimeSinceStartup
-        {
-            get { return EngineHost.s_time; }
-        }
-
-        public static int frameCount
-        {
-            get { return EngineHost.frame; }
-        }
     }
 
     /// <summary>

@@ -25,15 +25,6 @@ namespace UnityEngine
             return m_gameObject.GetComponent<T>();
         }
 
-        public T[] GetComponents<T>()
-        {
-            List<T> found = new List<T>();
-            foreach (Component component in m_gameObject.m_components)
-                if (component is T match)
-                    found.Add(match);
-            return found.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return m_gameObject.GetComponentInChildren<T>();
@@ -90,13 +81,6 @@ namespace UnityEngine
                 return null;
             }
             return StartCoroutine((IEnumerator)method.Invoke(this, null));
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (Coroutine coroutine in EngineHost.s_coroutines)
-                if (coroutine.m_owner == this)
-                    coroutine.m_done = true;
         }
     }
 

@@ -39,14 +39,5 @@ namespace UnityEngine
                 m_colorValues[index] = value;
             }
         }
-
-        /// <summary>
-        /// Black with zero alpha for a colour never set.
-        /// </summary>
-        public Color GetColor(string name)
-        {
-            int index = m_colorNames.IndexOf(name);
-            return index < 0 ? Color.clear : m_colorValues[index];
-        }
     }
 }

@@ -6,10 +6,7 @@ namespace UnityEngine
 {
     public class Object
     {
-        private static int s_nextId;
-
         internal string m_name = "";
-        private int m_id = ++s_nextId;
         internal bool m_destroyed;
 
         public string name
@@ -22,11 +19,6 @@ namespace UnityEngine
                 else
                     m_name = value;
             }
-        }
-
-        public int GetInstanceID()
-        {
-            return m_id;
         }
 
         internal static bool IsDead(Object o)

@@ -29,13 +29,8 @@ namespace UnityEngine
             m_pixels[y * m_width + x] = color;
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            return m_pixels[y * m_width + x];
-        }
-
         /// <summary>
-        /// Nothing to upload: pixels read back as set.
+        /// Nothing to upload.
         /// </summary>
         public void Apply()
         {
