@@ -30,11 +30,8 @@ public static partial class Scenes
 	/// </summary>
 	static void Rows(Component scene)
 	{
-		foreach (string row in new[] { "m_listPrefab", "m_itemPrefab" })
-		{
-			Component prefab = Get<Component>(scene, row);
-			Set(prefab, "m_rectTransform", prefab.gameObject.AddComponent<RectTransform>());
-		}
+		RectPrefab(scene, "m_listPrefab");
+		RectPrefab(scene, "m_itemPrefab");
 		SlotItemModel item = Get<SlotItemModel>(scene, "m_itemPrefab");
 		Get<Text>(item, "m_actionButtonText").transform.SetParent(Get<InputButton>(item, "m_actionButton").transform, false);
 	}

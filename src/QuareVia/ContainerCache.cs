@@ -17,34 +17,64 @@ namespace QuareVia
 		/// </summary>
 		public static class ContainerPool
 		{
-			private static List<ContainerCache> s_free = new List<ContainerCache>();
-			private static int s_grow = 1;
+			private static Pool<ContainerCache> s_pool = new Pool<ContainerCache>(() => new ContainerCache());
 
 			public static void Initialize(int size, int grow)
 			{
-				s_free.Clear();
-				s_grow = grow;
-				for (int i = 0; i < size; ++i)
-				{
-					s_free.Add(new ContainerCache());
-				}
+				s_pool.Initialize(size, grow);
 			}
 
 			public static ContainerCache TakeFrom(string name, ContainerCache parent = null)
 			{
-				if (s_free.Count < 1)
-				{
-					Initialize(s_grow, s_grow);
-				}
-				ContainerCache container = s_free[s_free.Count - 1];
-				s_free.RemoveAt(s_free.Count - 1);
-				container.Take(name, parent);
-				return container;
+				return s_pool.TakeFrom(name, parent);
 			}
 
 			internal static void Release(ContainerCache container)
 			{
-				s_free.Add(container);
+				s_pool.Release(container);
+			}
+		}
+
+		/// <summary>
+		/// Free caches of one kind, made by make: Initialize fills it anew, and an empty pool grows
+		/// by the step.
+		/// </summary>
+		protected class Pool<T> where T : ContainerCache
+		{
+			private List<T> m_free = new List<T>();
+			private int m_grow = 1;
+			private System.Func<T> m_make;
+
+			public Pool(System.Func<T> make)
+			{
+				m_make = make;
+			}
+
+			public void Initialize(int size, int grow)
+			{
+				m_free.Clear();
+				m_grow = grow;
+				for (int i = 0; i < size; ++i)
+				{
+					m_free.Add(m_make());
+				}
+			}
+
+			public T TakeFrom(string name, ContainerCache parent)
+			{
+				if (m_free.Count < 1)
+				{
+					Initialize(m_grow, m_grow);
+				}
+				T cache = m_free[m_free.Count - 1];
+				m_free.RemoveAt(m_free.Count - 1);
+				cache.Take(name, parent);
+				return cache;
+			}
+
+			public void Release(T cache)
+			{
+				m_free.Add(cache);
 			}
 		}
 

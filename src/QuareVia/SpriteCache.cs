@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace QuareVia
@@ -15,34 +14,21 @@ namespace QuareVia
 		/// </summary>
 		public static class SpritePool
 		{
-			private static List<SpriteCache> s_free = new List<SpriteCache>();
-			private static int s_grow = 1;
+			private static Pool<SpriteCache> s_pool = new Pool<SpriteCache>(() => new SpriteCache());
 
 			public static void Initialize(int size, int grow)
 			{
-				s_free.Clear();
-				s_grow = grow;
-				for (int i = 0; i < size; ++i)
-				{
-					s_free.Add(new SpriteCache());
-				}
+				s_pool.Initialize(size, grow);
 			}
 
 			public static SpriteCache TakeFrom(string name, ContainerCache parent)
 			{
-				if (s_free.Count < 1)
-				{
-					Initialize(s_grow, s_grow);
-				}
-				SpriteCache sprite = s_free[s_free.Count - 1];
-				s_free.RemoveAt(s_free.Count - 1);
-				sprite.Take(name, parent);
-				return sprite;
+				return s_pool.TakeFrom(name, parent);
 			}
 
 			internal static void Release(SpriteCache sprite)
 			{
-				s_free.Add(sprite);
+				s_pool.Release(sprite);
 			}
 		}
 
