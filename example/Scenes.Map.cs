@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Dungeon;
+using QuareVia;
 
 public static partial class Scenes
 {
@@ -22,7 +23,8 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// A map: one door a dungeon (its DungeonData asset) and one arrow to the next map.
+	/// A map: one door a dungeon (its DungeonData asset), one arrow to the next map and the exit
+	/// that pops the map.
 	/// </summary>
 	static void BuildMap(string name, IEnumerable<string> dungeons, string nextMap)
 	{
@@ -31,6 +33,7 @@ public static partial class Scenes
 			"m_dungeons", dungeons.Select(dungeon => Make<DungeonModel>(map.transform, dungeon,
 				"m_dungeon", Resources.Load<DungeonData>(DungeonData.RESOURCE_FOLDER + "/" + dungeon))).ToList(),
 			"m_navigates", new List<NavigateModel> { Make<NavigateModel>(map.transform, "To" + nextMap, "m_mapScene", nextMap) });
+		Make<SceneExitModel>(map.transform, "Exit");
 	}
 
 	/// <summary>
