@@ -68,8 +68,8 @@ namespace Dungeon{
 			// start, duration 3 finishes on the fourth call.
 			bool complete = (++m_tick) >= m_aspect.ongoingData.duration;
 			
-			// Damage lands only on positive multiples of interval.
-			if(m_aspect.ongoingData.damage > 0 && m_tick > 0 && m_tick % m_aspect.ongoingData.interval == 0){
+			// Damage lands only on positive multiples of a positive interval.
+			if(m_aspect.ongoingData.damage > 0 && m_aspect.ongoingData.interval > 0 && m_tick > 0 && m_tick % m_aspect.ongoingData.interval == 0){
 				damage = m_aspect.ongoingData.damage;
 				
 				if(defenses != null){

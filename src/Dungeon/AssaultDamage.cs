@@ -143,9 +143,9 @@ namespace Dungeon
 			{
 				AspectOngoingData ongoingData = aspect.ongoingData;
 
-				// Subtracting the negated resist adds the resist back, so a resist of 2 on an
-				// ongoing damage of 3 gives 5 per interval; clamped at zero.
-				int ongoingDamage = Mathf.Max(0, (ongoingData.damage - defenseResist));
+				// Adding the negated resist lowers the damage, so a resist of 2 on an ongoing
+				// damage of 3 gives 1 per interval; clamped at zero.
+				int ongoingDamage = Mathf.Max(0, (ongoingData.damage + defenseResist));
 
 				results.normalOngoing = ongoingDamage * ongoingData.intervals;
 			}
@@ -257,7 +257,7 @@ namespace Dungeon
 			{
 				AspectOngoingData ongoingData = aspect.ongoingData;
 
-				int ongoingDamage = Mathf.Max(0, (ongoingData.damage - defenseResist));
+				int ongoingDamage = Mathf.Max(0, (ongoingData.damage + defenseResist));
 				
 				results.boostOngoing = ongoingDamage * ongoingData.intervals;
 			}

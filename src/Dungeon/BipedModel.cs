@@ -426,8 +426,8 @@ namespace Dungeon
             m_tailB.sortingLayerName = m_layer;
             m_tailC.sortingLayerName = m_layer;
 
-            // With no animator or an unresolved breathing index this call has nothing valid to act
-            // on; Initialize must have found the layer first.
+            // With no animator or an unresolved breathing index this call leaves the weights as
+            // they are; Initialize must have found the layer first.
             SetBreathe(true);
         }
 
@@ -669,6 +669,7 @@ namespace Dungeon
 
         private void SetBreathe(bool breathe)
         {
+            if (animator != null && m_breathingIndex >= 0)
                 animator.SetLayerWeight(m_breathingIndex, breathe ? 1f : 0f);
         }
 

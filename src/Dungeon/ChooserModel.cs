@@ -57,7 +57,7 @@ namespace Dungeon
             // Hides slot models pooled from an earlier, longer list.
             SetListSize(m_choices.Count);
             // Selecting the first row at once fills the detail view and the accept button state.
-            OnChooseSlot((m_slotModels.Count > 0) ? m_slotModels[0].slotObj : null, null);
+            OnChooseSlot((m_choices.Count > 0) ? m_slotModels[0].slotObj : null, null);
         }
 
         public void ButtonChoiceAccepted()

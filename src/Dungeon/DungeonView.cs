@@ -29,11 +29,11 @@ namespace Dungeon
             // Update stars
             if (stars > 0)
             {
-                m_star1.sprite = (stars > 1) ? Master.instance.mapStarOnSprite : Master.instance.mapStarOffSprite;
+                m_star1.sprite = (stars > 0) ? Master.instance.mapStarOnSprite : Master.instance.mapStarOffSprite;
                 m_star1.enabled = true;
-                m_star2.sprite = (stars != 2) ? Master.instance.mapStarOnSprite : Master.instance.mapStarOffSprite;
+                m_star2.sprite = (stars > 1) ? Master.instance.mapStarOnSprite : Master.instance.mapStarOffSprite;
                 m_star2.enabled = true;
-                m_star3.sprite = (stars > 1) ? Master.instance.mapStarOnSprite : Master.instance.mapStarOffSprite;
+                m_star3.sprite = (stars > 2) ? Master.instance.mapStarOnSprite : Master.instance.mapStarOffSprite;
                 m_star3.enabled = true;
             }
             else

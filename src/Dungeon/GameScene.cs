@@ -783,13 +783,13 @@ namespace Dungeon
       {
         return;
       }
-      // The key tutorial does not wait for a running tutorial, but every other drop and pickup
-      // tutorial depends on this path.
+      // The key tutorial does not wait for a running tutorial, but every other drop tutorial
+      // does.
       if (plunder is Key && !TutorialSave.CheckCompleted(m_dropKeyTutorial))
       {
         TutorialDataModel.StartTutorial(m_dropKeyTutorial, CheckTargetTutorials);
       }
-      else if (plunder != null && !(plunder is Key) && !TutorialSave.CheckCompleted(m_dropPlunderTutorial))
+      else if (plunder != null && !(plunder is Key) && !InterfaceStack.tutorialInProgress && !TutorialSave.CheckCompleted(m_dropPlunderTutorial))
       {
         TutorialDataModel.StartTutorial(m_dropPlunderTutorial, CheckTargetTutorials);
       }

@@ -449,6 +449,7 @@ namespace Dungeon
                 CashOutPlunder(plunder);
                 RemoveReadyPlunder(plunder);
                 plunders.RemoveAt(index);
+                CalculateTraitTunes();
                 m_player.SetBipedSkin();
                 return true;
             }
@@ -490,7 +491,7 @@ namespace Dungeon
         changed |= RemoveUnusable(SlotData.Kind.OFF_HAND);
         changed |= RemoveUnusable(SlotData.Kind.SCROLL);
         if(changed)
-        { m_player.SetBipedSkin(); }
+        { CalculateTraitTunes(); m_player.SetBipedSkin(); }
     }
     
     /// <summary>
@@ -636,6 +637,7 @@ namespace Dungeon
             }
         }
         CashOutPlunder(plunder);
+        CalculateTraitTunes();
         m_player.SetBipedSkin();
         
         float moveDistance = GameScene.instance.zoomDistance;

@@ -284,9 +284,7 @@ public class MenuModel : MonoBehaviour
     /// </summary>
     private void SwapRect(RectTransform rect)
     {
-        // Pivot x and y are exchanged rather than x mirrored; this holds only for pivots whose
-        // components make the swap equivalent, such as symmetric ones.
-        rect.pivot = new Vector2(rect.pivot.y, rect.pivot.x);
+        rect.pivot = new Vector2(1.0f - rect.pivot.x, rect.pivot.y);
 
         float anchorMin = rect.anchorMin.x;
         rect.anchorMin = new Vector2(1.0f - rect.anchorMax.x, rect.anchorMin.y);

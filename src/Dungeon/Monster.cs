@@ -747,11 +747,11 @@ namespace Dungeon
 					// this chance. Example: farDamage 8, maxDamage 4 gives 8*75/4-50 = 100, so the
 					// monster always waits to close in; farDamage 2, maxDamage 4 gives -13, so it
 					// always attacks. Without a reachable-if-closer assault the chance stays 0 and
-					// only a roll of 0 makes it wait.
+					// only a roll of 0 makes it wait; a best damage of 0 counts as 1.
 					int reallySmartChance = 0;
 					// having farDamage gives a chance of waiting to get closer to player
 					if (!ongoingNoMove && farDamage > 0)
-						reallySmartChance = farDamage * 75 / maxDamage - 50;
+						reallySmartChance = farDamage * 75 / Mathf.Max(1, maxDamage) - 50;
 					int rollUseChance = UnityEngine.Random.Range(0, 100);
 					if (rollUseChance > reallySmartChance)
 					{
@@ -838,7 +838,7 @@ namespace Dungeon
 		{
 			if (m_statBar == null)
 			{
-				m_statBar = StatBar.Acquire(new Vector3(0.0f, 0.6f, 0.0f), Color.green, renderParent);
+				m_statBar = StatBar.Acquire(new Vector3(0.0f, 0.6f, 0.0f), color, renderParent);
 				m_statBar.SetFill((float)hitPoints / (float)hitPointsMax);
 			}
 			else

@@ -241,7 +241,7 @@ namespace Dungeon
 			}
 			
 			// handle any changes
-			if ( changed || reset == BoolReset.RESET)
+			if (monster != null && (changed || reset == BoolReset.RESET))
 			{
 				// destroy and old model
 				if (m_animationModel != null)

@@ -68,6 +68,10 @@ namespace Dungeon
 
         protected override void Release()
         {
+            if (m_sprite != null)
+            {
+                m_sprite.Release();
+            }
             m_sprite = null;
 
             DisableTarget();

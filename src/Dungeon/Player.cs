@@ -561,8 +561,9 @@ namespace Dungeon
             // check for level up
             if (m_level > lastLevel)
             {
-                // A level-up fully heals the hero. This goes through UpdateHitPoints, so the HUD
-                // refreshes as well.
+                // A level-up sets the maximum from the new level and fully heals the hero. This
+                // goes through UpdateHitPoints, so the HUD refreshes as well.
+                SetupOverallHealth();
                 UpdateHitPoints(hitPointsMax - hitPoints);
                 m_inventory.AddLevelEquipment(plunders);
                 m_levelUpSource.Play(GameScene.instance.GetSound(GameScene.Sounds.LEVEL_UP));

@@ -96,7 +96,7 @@ namespace Dungeon
             m_emptyText = emptyText;
 
             // Check mismatch
-            if ((plunder != null) && 
+            if ((plunder != null) && (plunder.slotInterface != null) &&
                 (slot != SlotData.Kind.READY) &&
                 (plunder.slotInterface.slot != slot))
             {

@@ -491,8 +491,9 @@ namespace Dungeon
                     item.RefreshBuy(m_player.inventory.treasure, slotItem, OnEquipSelect, OnSlotBuy);
                     if (firstSlotObj == null)
                     {
+                        // A shop row is not owned, so it has no owned index and cannot be equipped.
                         firstSlotObj = slotItem;
-                        firstIndex = index;
+                        firstIndex = -1;
                     }
                     ++index;
                 }
@@ -709,10 +710,10 @@ namespace Dungeon
 
             if (m_player.inventory.BuyItem(plunder))
             {
-                // The type checks use the selected row's object, read before SavePlayerPlunders
-                // rebuilds the rows.
-                var isPotion = m_slotSelected.slotObj is Potion;
-                var isScroll = m_slotSelected.slotObj is Scroll;
+                // The type checks use the bought plunder, read before SavePlayerPlunders rebuilds
+                // the rows.
+                var isPotion = plunder is Potion;
+                var isScroll = plunder is Scroll;
                 m_itemScrollbar.value = 1f;
                 Master.instance.AddFolioPlunder(plunder);
                 SavePlayerPlunders();

@@ -27,8 +27,7 @@ namespace Dungeon
 		private SpriteCache m_upperSprite;
 
 		/// <summary>
-		/// SetEnable at the end dereferences both sprites with no null check. A pool miss in
-		/// TakeFrom would make the constructor throw.
+		/// A pool miss in TakeFrom leaves that sprite null; Release and SetEnable skip it.
 		/// </summary>
 		public TargetRing(Color color, ContainerCache renderParent)
 		{
@@ -72,8 +71,14 @@ namespace Dungeon
 			// The ring is never fully hidden. Disabled is 0.25 alpha and enabled is 0.5 alpha on
 			// the given color.
 			color.a = (enable ? 0.5f : 0.25f);
-			m_lowerSprite.color = color;
-			m_upperSprite.color = color;
+			if (m_lowerSprite != null)
+			{
+				m_lowerSprite.color = color;
+			}
+			if (m_upperSprite != null)
+			{
+				m_upperSprite.color = color;
+			}
 		}
 	}
 }

@@ -271,6 +271,12 @@ namespace Dungeon
 
             if (subrenough > 0)
             {
+                // Rubies are broken into gold while gold and silver cannot cover the rest.
+                while (m_ruby > 0 && m_gold + SilverToGold (m_silver) < subrenough)
+                {
+                    m_ruby--;
+                    m_gold += RubyToGold (1);
+                }
                 if (m_gold >= subrenough)
                     m_gold -= subrenough;
                 else

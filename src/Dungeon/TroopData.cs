@@ -42,8 +42,13 @@ namespace Dungeon
 				}
 			}
 			else
+			if (m_henchman != null)
 			{
 				Debug.LogError("Henchman MonsterInterface missing: " + m_henchman.name);
+			}
+			else
+			{
+				Debug.LogError("Henchman MonsterInterface empty");
 			}
 		}
 	}

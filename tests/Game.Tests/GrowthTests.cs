@@ -40,6 +40,7 @@ namespace Game.Tests
 			// 10 short of level 2: the monster's 10 or 20 make it.
 			LevelUpModel levelUp = KillWith(VocationData.GetExperienceFromLevel(2, out _) - 10);
 			Assert.Equal(2, Hero.level);
+			Assert.Equal(Hero.GetAttributes().GetTrait(TraitInfo.Kind.HEALTH) * Master.instance.hitPointScale, Hero.hitPointsMax);
 			Assert.Equal(Hero.hitPointsMax, Hero.hitPoints);
 			Assert.Equal("Level 2", levelUp.heading);
 			// Guard, the fighter's strong skill, unlocks at level 2.

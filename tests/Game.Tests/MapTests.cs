@@ -190,6 +190,17 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void EachLessonShowsTheStarsItEarned()
+		{
+			PlaySlot0(0, 0, save => { save.academy[0] = 1; save.academy[1] = 2; });
+
+			Sprite[] Stars(string dungeon) => new[] { "m_star1", "m_star2", "m_star3" }.Select(star => Scenes.Get<Image>(Door(dungeon), star).sprite).ToArray();
+			Sprite on = Master.instance.mapStarOnSprite, off = Master.instance.mapStarOffSprite;
+			Assert.Equal(new[] { on, off, off }, Stars("Academy1"));
+			Assert.Equal(new[] { on, on, off }, Stars("Academy2"));
+		}
+
+		[Fact]
 		public void AfterTheAcademyTheLevelGatesTheDungeon()
 		{
 			UM_InAppPurchaseManager.Instance.SetPurchasedForTest("unlock_app");

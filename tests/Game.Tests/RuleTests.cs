@@ -88,6 +88,8 @@ namespace Game.Tests
 			Assert.Equal(9, Fighter.GetLevelFromExperience(top - 1, tune, ref equipment));
 			Assert.Equal(10, Fighter.GetLevelFromExperience(top, tune, ref equipment));
 			Assert.Equal(10, Fighter.GetLevelFromExperience(top * 2, tune, ref equipment));
+			// Every level's tunes count, the tenth's too: 2 health a level.
+			Assert.Equal(20, tune.GetTrait(TraitInfo.Kind.HEALTH));
 		}
 
 		[Fact]
@@ -106,6 +108,49 @@ namespace Game.Tests
 			Assert.Equal((500, 20, 0), (treasure.silver, treasure.gold, treasure.ruby));
 			Assert.True(treasure.Pay(60));
 			Assert.Equal((100, 0, 0), (treasure.silver, treasure.gold, treasure.ruby));
+
+			// A ruby is broken into gold when gold and silver fall short.
+			Treasure ruby = Plunder.GetByData(Master.instance.emptyTreasure) as Treasure;
+			ruby.Add(0, 0, 1);
+			Assert.True(ruby.Pay(50));
+			Assert.Equal((0, 50, 0), (ruby.silver, ruby.gold, ruby.ruby));
+		}
+
+		[Fact]
+		public void OngoingDamageIsLoweredByResistAndAZeroIntervalDealsNone()
+		{
+			StartGame();
+			AspectInfo fire = Object.Instantiate(Resources.Load<AspectInfo>("Dungeon/Aspects/Fire"));
+			AspectOngoingData ongoing = Scenes.Get<AspectOngoingData>(fire, "m_ongoingData");
+			Scenes.Set(ongoing, "m_duration", 3);
+			Scenes.Set(ongoing, "m_damage", 3);
+			Scenes.Set(ongoing, "m_interval", 1);
+			AssaultDamage damage = new AssaultDamage();
+			Scenes.Set(damage, "m_aspect", fire);
+			Attributes resist = new Attributes();
+			resist.TuneResist(new AspectTune(AspectInfo.Kind.FIRE, 2));
+
+			// 3 less a resist of 2 on each of 4 ticks, times the hit point scale of 10.
+			Assert.Equal(40, damage.CalculateDamage(null, null, null, resist).normalOngoing);
+			Assert.Equal(40, damage.CalculateBoostDamage(null, null, resist).boostOngoing);
+
+			Scenes.Set(ongoing, "m_interval", 0);
+			AspectOngoing ticks = new AspectOngoing(null, fire);
+			Assert.False(ticks.IsComplete(resist, out int dealt));
+			Assert.False(ticks.IsComplete(resist, out dealt));
+			Assert.Equal(0, dealt);
+		}
+
+		[Fact]
+		public void ATroopWithAnEmptyHenchmanEntryStillGivesItsLeader()
+		{
+			StartGame();
+			TroopData troop = ScriptableObject.CreateInstance<TroopData>();
+			Scenes.Set(troop, "m_leader", Resources.Load<ScriptableObject>("Dungeon/Monsters/Rat"));
+			Scenes.Set(troop, "m_henchmen", new List<TroopHenchman> { new TroopHenchman() });
+			List<MonsterInterface> monsters = new List<MonsterInterface>();
+			troop.AddMonsters(monsters);
+			Assert.Equal("Rat", Assert.Single(monsters).name);
 		}
 	}
 }

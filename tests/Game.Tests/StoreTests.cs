@@ -122,6 +122,16 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void SellingTheWornRingWearsTheNextWithItsTraits()
+		{
+			StoreScene store = OpenStore(0, save => { AddToSave(save, "Ring", "IronRing"); AddToSave(save, "Ring", "GoldRing"); });
+			SelectList("Rings");
+			Row("Iron Ring").OnActionButton();
+			Confirm(store);
+			Assert.Equal(3, Inventory(store).attributes.GetTrait(TraitInfo.Kind.HEALTH));
+		}
+
+		[Fact]
 		public void EquippingPutsTheItemFirstButNotAScroll()
 		{
 			StoreScene store = OpenStore(0, save => { AddToSave(save, "Primary", "Staff"); AddToSave(save, "Scroll", "FireScroll"); });

@@ -109,6 +109,18 @@ namespace Game.Tests
 			Assert.Equal("Title", MapTests.Scene);
 		}
 
+		[Fact]
+		public void TheMonsterFolioOpensWithoutAList()
+		{
+			StartGame();
+			RunUntil(() => MapTests.Scene == "Title" && !InterfaceStack.inTransition);
+			EngineHost.RegisterScene("Monster", () => { Scenes.MonsterFolio(); Scenes.Set(Object.FindObjectOfType<MonsterScene>(), "m_list", null); });
+			Object.FindObjectOfType<TitleScene>().ButtonMonsterFolio();
+			MapTests.Settle();
+			// The start ran to its end: nothing selected, the empty list scrolled to the top.
+			Assert.Equal(1f, Scenes.Get<Scrollbar>(Object.FindObjectOfType<MonsterScene>(), "m_itemScrollbar").value);
+		}
+
 		static string Text(Component part, string field) => Scenes.Get<Text>(part, field).text;
 	}
 }
