@@ -110,7 +110,7 @@ public class FovShadow
 						newStart = rightSlope;
 						continue;
 					} else {
-						m_SetVisible(m_colliderCell, false);
+						m_SetVisible(m_colliderCell, true);
 						blocked = false;
 						start = newStart;
 					}
@@ -127,7 +127,7 @@ public class FovShadow
 							CastOctant(distance + 1, start, leftSlope, xx, xy, yx, yy);
 							newStart = rightSlope;
 						} else {
-							m_SetVisible(m_colliderCell, false);
+							m_SetVisible(m_colliderCell, true);
 						}
 					}
 				}

@@ -161,6 +161,21 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void TheFieldOfViewReportsTheOpenCellsInRangeVisibleAlsoBesideAWall()
+		{
+			// A 7 by 7 floor with a wall diagonal to the center: the open cell beside it ends a row's
+			// blocked run.
+			ushort[] cells = new ushort[49];
+			cells[4 + 4 * 7] = 8;
+			HashSet<Int2> seen = new HashSet<Int2>(), hidden = new HashSet<Int2>();
+			new FovShadow().SetVisibleMap(new ColliderCell(new Int2(3, 3), new Int2(7, 7), cells), 2, FovShadow.Walls.SHOW, 8,
+				(cell, visible) => (visible ? seen : hidden).Add(cell.pos));
+			Assert.Empty(hidden);
+			Assert.Contains(new Int2(4, 3), seen);
+			Assert.Contains(new Int2(3, 5), seen);
+		}
+
+		[Fact]
 		public void ChestsDropTheirPlunderWhichIsPickedUpAndTheKeyEnablesSavingWithStars()
 		{
 			EnterAcademy1();
