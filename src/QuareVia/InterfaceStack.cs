@@ -543,6 +543,7 @@ public class InterfaceStack : MonoBehaviour {
             if (s_instance.m_tutorialStartHandler != null) {
                 s_instance.m_tutorialStartHandler(tutorial);
             }
+            return true;
         }
         return false;
     }

@@ -56,7 +56,7 @@ namespace QuareVia
 			}
 			if (m_stepIndex >= m_steps.Count) { return; }
 
-			m_step.Uninitialize();
+			if (m_step != null) { m_step.Uninitialize(); }
 			// Jumping straight to Count marks the tutorial complete without running the later
 			// steps. NextStep then refuses to advance.
 			m_stepIndex = m_steps.Count; // stepIndex +1 overflow
@@ -67,7 +67,7 @@ namespace QuareVia
 		{
 			if (m_stepIndex < 0 || m_stepIndex >= m_steps.Count) { return; }
 
-			m_step.Uninitialize();
+			if (m_step != null) { m_step.Uninitialize(); }
 			m_stepIndex = m_steps.Count; // stepIndex +1 overflow
 			m_step = null;
 		}

@@ -185,12 +185,13 @@ namespace QuareVia
 				Debug.LogError("TutorialModel stop not started");
 			}
 
-			// The exit handler runs after popup, overlays and tutorial are cleared. It is then
-			// dropped so it fires once.
+			// The exit handler runs after popup, overlays and tutorial are cleared. It is dropped
+			// first, so it fires once and a tutorial it starts keeps its own exit handler.
 			if (m_exitHandler != null)
 			{
-				m_exitHandler();
+				ExitHandler exitHandler = m_exitHandler;
 				m_exitHandler = null;
+				exitHandler();
 			}
 		}
 

@@ -131,6 +131,7 @@ namespace QuareVia
 			if (s_tutorialSave.InsertComplete(tutorial))
 			{
 				WriteSaveFile();
+				return true;
 			}
 
 			return false;

@@ -93,6 +93,18 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void AStartedTutorialSaysSoAndOneStartedOnAnotherEndKeepsItsOwnExit()
+		{
+			StartAtTitle();
+			int exits = 0;
+			Assert.True(TutorialDataModel.StartTutorial("RateUs", () => TutorialDataModel.StartTutorial("GameServices", () => exits++)));
+			Tutorial.OnSkipButton();
+			Assert.StartsWith("Leaderboards", TutorialText);
+			Tutorial.OnSkipButton();
+			Assert.Equal(1, exits);
+		}
+
+		[Fact]
 		public void DisableStopsTheTutorialsThatWouldFollow()
 		{
 			StartAtTitle();
