@@ -116,12 +116,12 @@ public class TileManager : MonoBehaviour
 			if(Screen.width != previousScreenSize.x || Screen.height != previousScreenSize.y) {
 				previousScreenSize.x = Screen.width;
 				previousScreenSize.y = Screen.height;
-				cameraUpdateFunction();
+				if (cameraUpdateFunction != null) { cameraUpdateFunction(); }
 			}
 			// Same for ortho size
 			else if(isOrthographic[i] && cams[i].cam.orthographicSize != previousOrthoSize[i]) {
 				previousOrthoSize[i] = cams[i].cam.orthographicSize;
-				cameraUpdateFunction();
+				if (cameraUpdateFunction != null) { cameraUpdateFunction(); }
 			}
 
 			// Move map opposite to camera, to give appearance of moving camera while sprites remain untranslated
@@ -132,10 +132,8 @@ public class TileManager : MonoBehaviour
                 previousPos[i] = cams[i].camTransform.position;
             }
         }
-        if (doAnimation)
+        if (doAnimation && animationFunction != null)
         {
-            // animationFunction is never assigned in this class, so enabling animation without it
-            // throws.
             animationFunction(Time.deltaTime);
         }
     }
@@ -145,7 +143,7 @@ public class TileManager : MonoBehaviour
         if (cams == null) { return; }
         for (int i=0; i<cams.Length; ++i)
         {
-            if (cams[i] == null) { return; }
+            if (cams[i].camTransform == null) { return; }
 			// Applies any camera movement made since the last frame at once, for example right
 			// after a level load, without waiting for LateUpdate.
 			MoveTileCamera(cams[i].camTransform.position - previousPos[i], i);

@@ -194,14 +194,14 @@ namespace SpriteTile
 			
 			Vector3 vct = Vector3.zero;
 			vct.y = ws;
-			// Inclusive bounds reach one row and column past the view so the edge opposite the
-			// scroll direction is filled as well.
-			for (int zD = ws; zD <= wn; zD++)
+			// The bounds are exclusive: row wn and column we would wrap onto the cells of row ws
+			// and column ww.
+			for (int zD = ws; zD < wn; zD++)
 			{
 				// Rows outside the old window need a new tile; rows inside keep theirs.
 				bool mz = zD <= m_lastCamPos.y || !(zD < lwn); // True if this is a new row
 				vct.x = ww;
-				for (int xD = ww; xD <= we; xD++)
+				for (int xD = ww; xD < we; xD++)
 				{
 					bool mx = xD <= m_lastCamPos.x || !(xD < lwe); // True if this is a new column
 					// The bounds check also keeps the modulo indices below non-negative, since %
@@ -316,9 +316,8 @@ namespace SpriteTile
 
 		bool GetSpritePos(int x, int y, out Int2 spritePos)
 		{
-			// The upper bound is exclusive here, unlike RefreshSprites, so tiles on the last row
-			// or column in view are not changed by this call.
-			if (x >= pLowerLeft.x && x < pUpperRight.x && y >= pLowerLeft.y && y < pUpperRight.y)
+			// The upper bound is inclusive, as in RefreshSprites.
+			if (x >= pLowerLeft.x && x <= pUpperRight.x && y >= pLowerLeft.y && y <= pUpperRight.y)
 			{
 				spritePos.x = x % m_viewSize.x;
 				spritePos.y = y % m_viewSize.y;

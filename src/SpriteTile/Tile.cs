@@ -46,8 +46,8 @@ namespace SpriteTile
 		public static void SetCamera (Camera[] cameras, int border)
         {
 			// Captured before tileCameras is replaced, so sprites are recached only when cameras
-			// were already live.
-			bool reloadCameraSprites = cameraInitialized && tileCameras != null;
+			// were already live and a level is loaded.
+			bool reloadCameraSprites = cameraInitialized && tileCameras != null && tileLayer != null;
 
 			if (cameras == null || cameras.Length < 1) {
 				Debug.LogError ("Tile.SetCamera: Cameras array must not be null");
@@ -156,9 +156,10 @@ namespace SpriteTile
                 return (null);
             }
 			TileStack levelStack = null;
-            // Any previous level is unloaded first, which also clears cameraInitialized and
-            // tileCameras.
-            if (s_loadedLevel != null) { UnloadLevel(); }
+            // Any previous level is unloaded first; the cameras that this clears are kept for the
+            // new level.
+            TileCamera[] cameras = tileCameras;
+            if (s_loadedLevel != null) { UnloadLevel(); tileCameras = cameras; cameraInitialized = true; }
 			s_loadedLevel = level;
 			// Order matters: the layer must exist before sprites are cached, and roles are created
 			// after the map is built.

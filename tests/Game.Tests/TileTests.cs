@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using DraleLin;
 using Dungeon;
+using QuareVia;
 using SpriteTile;
 using UnityEngine;
 using Xunit;
@@ -80,6 +81,61 @@ namespace Game.Tests
 			Assert.Equal(6, starts.Count);
 			Assert.All(starts, start => Assert.InRange(start.position.x, BLOCK, 31));
 			Assert.All(starts, start => Assert.InRange(start.position.y, BLOCK, 23));
+		}
+
+		[Fact]
+		public void CamerasSetTwiceBeforeALevelAndKeptWhenALevelIsLoadedOverAnother()
+		{
+			StartGame();
+			Camera camera = new GameObject("Camera").AddComponent<Camera>();
+			Tile.SetCamera(new[] { camera }, 2);
+			Tile.SetCamera(new[] { camera }, 2);
+			Tile.LoadLevel(SmallLevel());
+
+			Assert.NotNull(Tile.LoadLevel(SmallLevel()));
+			Assert.Single(Tile.GetLayer().cameras);
+		}
+
+		[Fact]
+		public void AViewScrolledByATileKeepsEachTileInItsCellAndTakesOverlaysUpToItsLastRowAndColumn()
+		{
+			StartGame();
+			Camera camera = new GameObject("Camera").AddComponent<Camera>();
+			camera.orthographic = true;
+			camera.orthographicSize = 3;
+			camera.transform.position = new Vector3(20, 16, -10);
+			Tile.SetCamera(new[] { camera }, 2);
+			Tile.LoadLevel(SmallLevel());
+			LayerCamera view = Tile.GetLayer().cameras[0];
+			var cells = Scenes.Get<List<List<LayerSprites>>>(view, "m_sprites");
+			Int2 size = Scenes.Get<Int2>(view, "m_viewSize");
+
+			camera.transform.position += new Vector3(1, 1, 0);
+			Tile.ForceCameraUpdate();
+			for (int y = view.pLowerLeft.y; y <= view.pUpperRight.y; ++y)
+			{
+				for (int x = view.pLowerLeft.x; x <= view.pUpperRight.x; ++x)
+				{
+					Assert.Equal(new Vector3(x, y, 0), cells[y % size.y][x % size.x].position);
+				}
+			}
+			Int2 last = view.pUpperRight;
+			Tile.GetLayer().SetOverlay(last.x, last.y, 0u, 0f, Color.white);
+			Assert.True(Scenes.Get<SpriteCache>(cells[last.y % size.y][last.x % size.x], "m_overlay").active);
+		}
+
+		[Fact]
+		public void AManagerSetWithoutCallbacksFollowsAZoomWithAnimationOn()
+		{
+			Camera camera = new GameObject("Camera").AddComponent<Camera>();
+			camera.orthographic = true;
+			TileManager manager = new GameObject("TileManager").AddComponent<TileManager>();
+			manager.SetCamera(new[] { new TileCamera("", camera, 2) });
+			manager.SetAnimation(true);
+
+			camera.orthographicSize = 4;
+			typeof(TileManager).GetMethod("LateUpdate", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(manager, null);
+			Assert.Equal(4f, Scenes.Get<float[]>(manager, "previousOrthoSize")[0]);
 		}
 	}
 }
