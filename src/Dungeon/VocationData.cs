@@ -190,7 +190,7 @@ public class VocationData : ScriptableObject {
       if (m_levels.Count != 11) {
          Debug.LogError("VocationData level count does not match player maximum + 1: " + m_levels.Count);
       }
-      for (; level <= 10 && level < m_levels.Count; level++) {
+      for (; level < m_levels.Count; level++) {
          m_levels[level].TuneAttributes(tune);
          m_levels[level].AddEquipment(equipment);
          int nextExperience;

@@ -158,8 +158,7 @@ namespace SpriteTile
 			TileStack levelStack = null;
             // Any previous level is unloaded first; the cameras that this clears are kept for the
             // new level.
-            TileCamera[] cameras = tileCameras;
-            if (s_loadedLevel != null) { UnloadLevel(); tileCameras = cameras; cameraInitialized = true; }
+            if (s_loadedLevel != null) { TileCamera[] cameras = tileCameras; UnloadLevel(); tileCameras = cameras; cameraInitialized = true; }
 			s_loadedLevel = level;
 			// Order matters: the layer must exist before sprites are cached, and roles are created
 			// after the map is built.
