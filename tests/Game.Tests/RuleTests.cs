@@ -132,7 +132,11 @@ namespace Game.Tests
 
 			// 3 less a resist of 2 on each of 4 ticks, times the hit point scale of 10.
 			Assert.Equal(40, damage.CalculateDamage(null, null, null, resist).normalOngoing);
-			Assert.Equal(40, damage.CalculateBoostDamage(null, null, resist).boostOngoing);
+			AssaultData critical = ScriptableObject.CreateInstance<AssaultData>();
+			Scenes.Set(critical, "m_damage", damage);
+			BoostData boost = ScriptableObject.CreateInstance<BoostData>();
+			Scenes.Set(boost, "m_criticalAssault", critical);
+			Assert.Equal(40, damage.CalculateDamage(null, boost, null, resist).criticalBoost.boostOngoing);
 
 			Scenes.Set(ongoing, "m_interval", 0);
 			AspectOngoing ticks = new AspectOngoing(null, fire);
