@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using QuareVia;
-using QuareVia.Gooey;
 using UnityEngine;
 
 namespace Dungeon
