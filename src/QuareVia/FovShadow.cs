@@ -78,8 +78,8 @@ public class FovShadow
 			for (int deltaX = -distance; deltaX <= 0; deltaX++) {
 				Int2 currentCorner;
 
-				currentCorner.x = (int)(m_centerPos.x + deltaX * xx + -distance * xy);
-				currentCorner.y = (int)(m_centerPos.y + deltaX * yx + -distance * yy);
+				currentCorner.x = m_centerPos.x + deltaX * xx + -distance * xy;
+				currentCorner.y = m_centerPos.y + deltaX * yx + -distance * yy;
 			
 				// Slopes run from the left edge to the right edge of the cell, e.g. at distance 2,
 				// delta -1 gives left 1.0 and right 0.2.
