@@ -38,10 +38,10 @@ namespace QuareVia
             neighbors[1] = new MapPathStep(pos + Int2.DOWN, this, 1f);
             neighbors[2] = new MapPathStep(pos + Int2.LEFT, this, 1f);
             neighbors[3] = new MapPathStep(pos + Int2.RIGHT, this, 1f);
-            neighbors[4] = new MapPathStep(pos + Int2.UP_LEFT, this, 1.4f);
-            neighbors[5] = new MapPathStep(pos + Int2.UP_RIGHT, this, 1.4f);
-            neighbors[6] = new MapPathStep(pos + Int2.DOWN_LEFT, this, 1.4f);
-            neighbors[7] = new MapPathStep(pos + Int2.DOWN_RIGHT, this, 1.4f);
+            neighbors[4] = new MapPathStep(pos + Int2.UP_LEFT, this, Int2.DISTANCE_DIAGONAL);
+            neighbors[5] = new MapPathStep(pos + Int2.UP_RIGHT, this, Int2.DISTANCE_DIAGONAL);
+            neighbors[6] = new MapPathStep(pos + Int2.DOWN_LEFT, this, Int2.DISTANCE_DIAGONAL);
+            neighbors[7] = new MapPathStep(pos + Int2.DOWN_RIGHT, this, Int2.DISTANCE_DIAGONAL);
             return neighbors;
         }
 
