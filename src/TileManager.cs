@@ -37,7 +37,7 @@ public class TileManager : MonoBehaviour
 		}
 
 		SpriteTile.LayerTile[] drawSet = new SpriteTile.LayerTile[tileSet.tileCount];
-		int dSet = 0;
+		int drawCount = 0;
 		for(int i=0; i<tileSet.tileCount; ++i)
         {
 			TileSet.Tile tile = tileSet.GetTileData(i);
@@ -51,10 +51,10 @@ public class TileManager : MonoBehaviour
 			drawTile.opaque = tile.useNonTransparent;
 			drawTile.collider = tile.useCollider;
 			drawSet[i] = drawTile;
-			dSet++;
+			drawCount++;
 		}
 		// A set with no usable sprites returns null and is not cached, so a later call retries.
-		if(dSet < 1)
+		if(drawCount < 1)
         {
 			Debug.LogError("Draw tile set is empty");
 			return(null);
