@@ -414,7 +414,7 @@ namespace SpriteTile
 		public static void DeleteTile(Int2 p, int layer)
 		{
 			// 2047 serves as the empty tile value; it is also used by ClearMap.
-			SetTile(p, layer, 2047u, 0);
+			SetTile(p, layer, TileMap.EMPTY_TILE, 0);
 		}
 
 		public static void SetTile(Int2 p, int depth, uint tile, float rotation)
@@ -424,7 +424,7 @@ namespace SpriteTile
 
 		public static void DeleteTileBlock(Int2 p1, Int2 p2, int layer)
 		{
-			SetTileBlock(p1, p2, layer, 2047u, 0);
+			SetTileBlock(p1, p2, layer, TileMap.EMPTY_TILE, 0);
 		}
 
 		public static void SetTileBlock(Int2 p1, Int2 p2, int depth, uint tile, float rotation)

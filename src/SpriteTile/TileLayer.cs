@@ -239,7 +239,7 @@ namespace SpriteTile
 		{
 			Int2 pos2 = mapSize - Int2.ONE;
 			for(int i=0; i<m_mapDepth; ++i) {
-				SetCellBlock(Int2.ZERO, pos2, i, 2047u, 0);
+				SetCellBlock(Int2.ZERO, pos2, i, TileMap.EMPTY_TILE, 0);
 			}
 		}
 
