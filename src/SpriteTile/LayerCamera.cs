@@ -45,9 +45,9 @@ namespace SpriteTile
 			if (m_layer.offset != Vector3.zero)
 				cam.camTransform.position -= new Vector3(m_layer.offset.x, m_layer.offset.y, 0f);
 			
-			float min = -cam.camTransform.position.z;
-			Vector3 bl = cam.cam.ScreenToWorldPoint(new Vector3(Screen.width * cam.cam.rect.x, Screen.height * cam.cam.rect.y, min));
-			Vector3 tr = cam.cam.ScreenToWorldPoint(new Vector3(Screen.width * cam.cam.rect.x + Screen.width * cam.cam.rect.width, Screen.height * cam.cam.rect.y + Screen.height * cam.cam.rect.height, min));
+			float camDistance = -cam.camTransform.position.z;
+			Vector3 bl = cam.cam.ScreenToWorldPoint(new Vector3(Screen.width * cam.cam.rect.x, Screen.height * cam.cam.rect.y, camDistance));
+			Vector3 tr = cam.cam.ScreenToWorldPoint(new Vector3(Screen.width * cam.cam.rect.x + Screen.width * cam.cam.rect.width, Screen.height * cam.cam.rect.y + Screen.height * cam.cam.rect.height, camDistance));
 			
 			// One tile of margin on the low side and two on the high side, plus addBorder, so that
 			// tiles at the edge of the view get sprites.
