@@ -131,10 +131,10 @@ namespace SpriteTile
 			Clamp(ref p1, ref p2);
 			for (int yy = p1.y; yy <= p2.y; yy++)
 			{
-				int ySign = yy * mapSize.x;
+				int rowStart = yy * mapSize.x;
 				for (int xx = p1.x; xx <= p2.x; xx++)
 				{
-					int ind = xx + ySign;
+					int ind = xx + rowStart;
 					data[ind].tile = t;
 				}
 			}
@@ -145,10 +145,10 @@ namespace SpriteTile
 			Clamp(ref p1, ref p2);
 			for (int yy = p1.y; yy <= p2.y; yy++)
 			{
-				int ySign = yy * mapSize.x;
+				int rowStart = yy * mapSize.x;
 				for (int xx = p1.x; xx <= p2.x; xx++)
 				{
-					int ind = xx + ySign;
+					int ind = xx + rowStart;
 					data[ind].Set(t, rotation);
 				}
 			}
@@ -235,10 +235,10 @@ namespace SpriteTile
 			Clamp(ref p1, ref p2);
 			for (int yy = p1.y; yy <= p2.y; yy++)
 			{
-				int ySign = yy * mapSize.x;
+				int rowStart = yy * mapSize.x;
 				for (int xx = p1.x; xx <= p2.x; xx++)
 				{
-					int ind = xx + ySign;
+					int ind = xx + rowStart;
 					data[ind].SetRotation(rotation);
 				}
 			}
