@@ -1,4 +1,5 @@
 using UnityEngine;
+using BipedArmor = SpriteTile.BipedArmor;
 
 namespace Dungeon
 {
