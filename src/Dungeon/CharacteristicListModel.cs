@@ -46,7 +46,7 @@ namespace Dungeon
 
         public void AddItem(CharacteristicData data)
         {
-            CharacteristicModel model = (CharacteristicModel)Instantiate(m_itemPrefab);
+            CharacteristicModel model = Instantiate(m_itemPrefab);
             model.Initialize(BoolActive.INACTIVE, data);
             model.transform.SetParent(m_itemsTransform.transform);
             // Items stack downward from half a view height below the top. Index i sits

@@ -92,7 +92,7 @@ namespace Dungeon
             }
             else
             {
-                slot = (SlotModel)Instantiate(m_slotPrefab);
+                slot = Instantiate(m_slotPrefab);
                 slot.InitializeInList(m_slotContainer, index * -m_nextSlotY);
                 slot.button.tutorialExempt = true;
                 m_slotModels.Add(slot);
