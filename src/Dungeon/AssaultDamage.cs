@@ -223,8 +223,7 @@ namespace Dungeon
 				if (boost.criticalAssault.damage.aspect == aspect)
 				{
 					// If we use the same assault for our boost, we dont mix in player attributes since we did above
-					BoostDamageData critcalBoost = boost.criticalAssault.damage.CalculateBoostDamage(null, skill, defenses);
-					results.criticalBoost = critcalBoost;
+					results.criticalBoost = boost.criticalAssault.damage.CalculateBoostDamage(null, skill, defenses);
 				}
 				else
 				{
@@ -302,16 +301,14 @@ namespace Dungeon
 			AssaultDamageData data = CalculateDamage(attributes, boost, null, null);
 			if (data.criticalMax > 0)
 			{
-				SlotValueData damage = new SlotValueData(m_aspect.iconSprite, data.criticalMax.ToString());
-				results.Add(damage);
+				results.Add(new SlotValueData(m_aspect.iconSprite, data.criticalMax.ToString()));
 			}
 
 			// criticalBoost stays zeroed when no critical assault exists, so that case adds no
 			// entry.
 			if (data.criticalBoost.boostMax > 0 && boost != null && boost.criticalAssault != null)
 			{
-				SlotValueData damage = new SlotValueData(boost.criticalAssault.damage.aspect.iconSprite, data.criticalBoost.boostMax.ToString());
-				results.Add(damage);
+				results.Add(new SlotValueData(boost.criticalAssault.damage.aspect.iconSprite, data.criticalBoost.boostMax.ToString()));
 			}
 
 			return results;

@@ -176,8 +176,7 @@ namespace Dungeon
 			if(m_hitAnim != null) HitAnim.UpdateCheck(ref m_hitAnim);
 			if(m_hitAnim==null && m_hitAnims.Count>0)
 			{
-				HitAnim.Data data = m_hitAnims.Dequeue();
-				m_hitAnim = HitAnim.Create(data);
+				m_hitAnim = HitAnim.Create(m_hitAnims.Dequeue());
 			}
 			
 			// An attack in progress keeps the character updating until HandleAttackEnd clears the
@@ -537,8 +536,7 @@ namespace Dungeon
 		static AspectInfo s_heartAspect;
 		protected void QueueHeart(int points)
 		{
-			Sprite icon = GameScene.instance.healIcon;
-			m_hitAnims.Enqueue(new HitAnim.Data(mapPosition,points,Color.white,Color.black,icon));
+			m_hitAnims.Enqueue(new HitAnim.Data(mapPosition,points,Color.white,Color.black,GameScene.instance.healIcon));
 			if(m_hitAnim == null) m_hitAnim = HitAnim.Create(m_hitAnims.Dequeue());
 		}
 		AspectInfo CachedHeartInfo()
@@ -558,8 +556,7 @@ namespace Dungeon
 				info = CachedHeartInfo();
 				Debug.LogWarning("Hit aspect null");
 			}
-			var data = new HitAnim.Data(mapPosition,points,info);
-			m_hitAnims.Enqueue(data);
+			m_hitAnims.Enqueue(new HitAnim.Data(mapPosition,points,info));
 			if(m_hitAnim == null) m_hitAnim = HitAnim.Create(m_hitAnims.Dequeue());
 		}
 		protected void QueueMiss(Character target, string text, Color shadowColor, Color textColor)

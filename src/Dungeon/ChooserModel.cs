@@ -44,10 +44,9 @@ namespace Dungeon
             m_handler = handler;
             m_parameter = parameter;
             // Configure positioning
-            RectTransform tf = m_slotPrefab.GetComponent<RectTransform>();
             // The row pitch is the prefab height plus an 8-unit gap. With a height of 60, rows sit
             // at y 0, -68, -136.
-            m_nextSlotY = tf.rect.height + 8f;
+            m_nextSlotY = m_slotPrefab.GetComponent<RectTransform>().rect.height + 8f;
             // Update slot contents
             for (int i = 0; i < m_choices.Count; ++i)
             {
