@@ -18,15 +18,14 @@ namespace Dungeon
         /// </summary>
         public static EffectAnim Create(Int2 pos, EffectAnim prefab, string layer, int order, Transform parent)
         {
-            EffectAnim obj = (EffectAnim)Instantiate(prefab);
+            EffectAnim obj = Instantiate(prefab);
             obj.Initialize(pos, layer, order, parent);
             return obj;
         }
 
         private void Initialize(Int2 pos, string layer, int order, Transform parent)
         {
-            GameObject thisGameObject = gameObject;
-            thisGameObject.transform.parent = parent;
+            gameObject.transform.parent = parent;
             this.transform.localPosition = new Vector3(pos.x, pos.y, 0f);
             this.transform.localScale = Vector3.one;
             foreach (ParticleSystem system in m_particleSystems)

@@ -382,8 +382,7 @@ namespace Dungeon
         {
           m_activePlayer.inventory.SetMinimumPotions(Master.instance.academyPotions);
         }
-        CameraFollow cf = m_mapCamera.gameObject.AddComponent<CameraFollow>() as CameraFollow;
-        m_activePlayer.SetFollowCamera(cf);
+        m_activePlayer.SetFollowCamera(m_mapCamera.gameObject.AddComponent<CameraFollow>());
         // The camera follow component is added after the player exists, and the tile camera is
         // forced to refresh so the first frame draws around the start cell.
         Tile.ForceCameraUpdate();

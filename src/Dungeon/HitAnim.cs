@@ -169,7 +169,7 @@ namespace Dungeon
 
         public static HitAnim Create(Data data)
         {
-            GameObject go = Instantiate(Master.instance.hitPrefab, new Vector3(data.pos.x, data.pos.y, 0f), Quaternion.Euler(Vector3.zero)) as GameObject;
+            GameObject go = Instantiate(Master.instance.hitPrefab, new Vector3(data.pos.x, data.pos.y, 0f), Quaternion.Euler(Vector3.zero));
             HitAnim hitAnim = go.GetComponent<HitAnim>();
             hitAnim.SetVisual(data);
             return hitAnim;

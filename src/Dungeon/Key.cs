@@ -46,8 +46,7 @@ namespace Dungeon
         
         List<SlotValueData> SlotInterface.GetSlotValues(int level, Attributes attributes)
         {
-            List<SlotValueData> values = new List<SlotValueData>();
-            return values;
+            return new List<SlotValueData>();
         }
         
         public static void SetupFactory()
