@@ -244,28 +244,28 @@ namespace Dungeon
             FovShadow.VisibleDelegate visible = (ColliderCell collider, bool visibleCell) =>
             {
                 ushort colliderValue = collider.GetCollider();
-                if ((colliderValue & 32768) == 0)
+                if ((colliderValue & GameScene.VISIBLE_COLLIDER_MASK) == 0)
                 {
-                    ushort write = 32768;
-                    if ((colliderValue & 16384) == 0)
+                    ushort write = GameScene.VISIBLE_COLLIDER_MASK;
+                    if ((colliderValue & GameScene.VISITED_COLLIDER_MASK) == 0)
                     {
                         Color stepColor = GameScene.MINIMAP_FLOOR_COLOR;
 
-                        if ((colliderValue & 8) != 0)
+                        if ((colliderValue & GameScene.WALL_COLLIDER_MASK) != 0)
                         {
                             stepColor = GameScene.MINIMAP_WALL_COLOR;
                         }
-                        else if ((colliderValue & 8192) != 0)
+                        else if ((colliderValue & GameScene.DOOR_COLLIDER_MASK) != 0)
                         {
                             stepColor = GameScene.MINIMAP_DOOR_COLOR;
                         }
-                        else if ((colliderValue & 4096) != 0)
+                        else if ((colliderValue & GameScene.STASH_COLLIDER_MASK) != 0)
                         {
                             stepColor = GameScene.MINIMAP_STASH_COLOR;
                         }
 
                         GameScene.instance.miniMap.SetVisitedCell(collider.pos.x, collider.pos.y, stepColor);
-                        write |= 16384;
+                        write |= GameScene.VISITED_COLLIDER_MASK;
                     }
 
                     // Sets the visible flag, plus the seen flag when first revealed.
@@ -284,9 +284,9 @@ namespace Dungeon
                 for (int j = x0; j <= x1; j++)
                 {
                     pos.x = j;
-                    map.ResetCollider(pos, 32768);
+                    map.ResetCollider(pos, GameScene.VISIBLE_COLLIDER_MASK);
 
-                    if ((map.GetCollider() & 16384) != 0)
+                    if ((map.GetCollider() & GameScene.VISITED_COLLIDER_MASK) != 0)
                     {
                         color.a = 0.5f;
                     }
@@ -295,7 +295,7 @@ namespace Dungeon
                         color.a = 1f;
                     }
 
-                    mainLayer.SetOverlay(pos.x, pos.y, 4u, 0f, color);
+                    mainLayer.SetOverlay(pos.x, pos.y, GameScene.FILLER_TILE, 0f, color);
                 }
             }
 
@@ -324,7 +324,7 @@ namespace Dungeon
             {
                 Piece piece = shownPieces[i];
                 ushort mapValue = map.GetCollider(piece.mapPosition);
-                if ((mapValue & 32768) != 0)
+                if ((mapValue & GameScene.VISIBLE_COLLIDER_MASK) != 0)
                 {
                     piece.SetMapVisibility(BoolVisible.SHOW);
                 }
@@ -336,7 +336,7 @@ namespace Dungeon
                 // Only initialised, targetable pieces on currently visible cells can be targets;
                 // removing them from m_targets leaves that list holding only those no longer
                 // targetable.
-                if (piece.initialized && piece.targetable && (mapValue & 32768) != 0)
+                if (piece.initialized && piece.targetable && (mapValue & GameScene.VISIBLE_COLLIDER_MASK) != 0)
                 {
                     if (m_targets.Contains(piece))
                     {
