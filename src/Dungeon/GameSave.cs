@@ -148,7 +148,7 @@ namespace Dungeon
 					return null;
 				}
 				// Each academy entry must be 0-3 stars.
-				if (gameSave.academy[i] < 0 || gameSave.academy[i] > 3)
+				if (gameSave.academy[i] < 0 || gameSave.academy[i] > STAR_MAX)
 				{
 					Debug.LogError("GameSave academy stars invalid");
 					return null;
@@ -292,7 +292,7 @@ namespace Dungeon
 			stars = ClampStars(stars);
 
 			// A 3-star result counts a clear even for academy dungeons, before routing.
-			if (stars == 3)
+			if (stars == STAR_MAX)
 			{
 				Master.instance.IncrementFolioClears();
 			}
@@ -331,7 +331,7 @@ namespace Dungeon
 				dungeonSave.UpdateStars(stars);
 			}
 
-			if (stars == 3)
+			if (stars == STAR_MAX)
 			{
 				dungeonSave.IncrementClears(vocation);
 			}

@@ -852,7 +852,7 @@ namespace Dungeon
         {
           TutorialDataModel.StartTutorial(m_pickupScrollTutorial, CheckTargetTutorials);
         }
-        else if (m_activePlayer.hand == 0)
+        else if (m_activePlayer.hand == BipedModel.Hand.RIGHT)
         {
           if (drop.plunder is Primary && !TutorialSave.CheckCompleted(m_pickupPrimaryRightTutorial))
           {

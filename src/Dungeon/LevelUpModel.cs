@@ -49,7 +49,7 @@ namespace Dungeon
             }
 
             // Shown from level 10 upward.
-            m_maxLevel.enabled = (player.level >= 10);
+            m_maxLevel.enabled = (player.level >= Player.PLAYER_LEVEL_MAX);
         }
 
         public void SkillHandler()

@@ -209,7 +209,7 @@ namespace Dungeon
 				if (hasMaximum)
 				{
 					heading = "Too Many Items!";
-					text = "You have more than " + 6 + " of at least one item type. You must sell extras at the store.";
+					text = "You have more than " + Inventory.SLOT_MAXIMUM + " of at least one item type. You must sell extras at the store.";
 					
 					// With no cancel handler and a close that stays open, the only way out of the
 					// too-many-items popup is going to the store.
