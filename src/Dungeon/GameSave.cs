@@ -236,13 +236,13 @@ namespace Dungeon
 		/// </summary>
 		public void HandOutDiploma()
 		{
-			bool academyComplete;
-			if (!IsAcademyComplete(out academyComplete))
+			bool hasDiploma;
+			if (!IsAcademyComplete(out hasDiploma))
 			{
 				Debug.LogError("Diploma academy incomplete");
 				return;
 			}
-			if (academyComplete)
+			if (hasDiploma)
 			{
 				Debug.LogError("Diploma already received");
 				return;

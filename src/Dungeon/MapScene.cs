@@ -62,11 +62,11 @@ namespace Dungeon
 		{
 			// check for graduation popup
 			AudioClip	theme = m_themeClip;
-			bool		studentSaved;
-			bool		graduationSeen = Master.instance.IsAcademySaveComplete(out studentSaved);
-			// A finished academy save whose student has not yet been saved shows the graduation
+			bool		hasDiploma;
+			bool		graduationSeen = Master.instance.IsAcademySaveComplete(out hasDiploma);
+			// A finished academy save whose diploma is not yet handed out shows the graduation
 			// popup, which later runs store checks through GraduatedHandler.
-			if (graduationSeen && !studentSaved)
+			if (graduationSeen && !hasDiploma)
 			{
 				m_graduationModel.Initialize(GraduatedHandler);
 				InterfaceStack.PushPopup(m_graduationModel);
@@ -119,7 +119,7 @@ namespace Dungeon
 			s_lastThemeClip = null;
 			
 			// check for store warnings, run tutorial after handling warnings
-			if (!graduationSeen || studentSaved)
+			if (!graduationSeen || hasDiploma)
 			{
 				CheckStoreWarnings();
 			}
@@ -267,8 +267,8 @@ namespace Dungeon
 				if (m_mapTutorials != null && !InterfaceStack.tutorialDisabled && !InterfaceStack.tutorialInProgress)
 				{
 					// start first time tutorials
-					bool	signalSeen;
-					bool	graduationSeen = Master.instance.IsAcademySaveComplete(out signalSeen);
+					bool	hasDiploma;
+					bool	graduationSeen = Master.instance.IsAcademySaveComplete(out hasDiploma);
 					
 					if (!graduationSeen)
 					{
