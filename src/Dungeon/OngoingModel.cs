@@ -24,7 +24,6 @@ public partial class OngoingModel : MonoBehaviour
     public void Initialize(AspectOngoing ongoing)
     {
         m_ongoing = ongoing;
-        // Refresh is defined in another part of this partial class.
         Refresh();
     }
 }
