@@ -151,7 +151,7 @@ namespace Dungeon
             m_vocation = VocationData.GetVocation(save.vocation);
 
             // setup player body
-            m_bipedModel = (BipedModel)Object.Instantiate(Master.instance.playerModel);
+            m_bipedModel = Object.Instantiate(Master.instance.playerModel);
             // The model is handed to InitializeCharacter first. Only after that does renderParent
             // exist to take it as a parent.
             InitializeCharacter(PLAYER_LAYER, location.position, m_bipedModel, m_lineage.scale, m_lineage.breadth);
@@ -528,7 +528,7 @@ namespace Dungeon
             {
                 if (m_tutorialArrow == null)
                 {
-                    m_tutorialArrow =  Object.Instantiate(GameScene.instance.tutorialDirection) as Transform;
+                    m_tutorialArrow =  Object.Instantiate(GameScene.instance.tutorialDirection);
                     m_tutorialArrow.parent = renderParent.self.transform;
                     m_tutorialArrow.localPosition = Vector3.zero;
                 }
