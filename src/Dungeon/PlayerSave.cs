@@ -10,9 +10,6 @@ namespace Dungeon
     // ########################################################################
     public class PlayerSave
     {
-    /// <summary>
-    /// Not used by the members shown here.
-    /// </summary>
     public enum Equip { NONE = 0, VOCATION }
     
     public const string PLAYER_NAME_DEFAULT = "Hobart the Loser";
