@@ -290,9 +290,9 @@ namespace Dungeon
 		public static void SetMonsters(int playerLevel, int dungeonLevel, List<MonsterInterface> troops)
 		{
 			// Place locations
-			List<RoleLocation> temp = new List<RoleLocation>();
+			List<RoleLocation> freeLocations = new List<RoleLocation>();
 			foreach (RoleLocation location in s_locations)
-				temp.Add(location);
+				freeLocations.Add(location);
 
 			// Place any troop monsters
 			MonsterList monsterList = Master.instance.monsterList;
@@ -304,9 +304,9 @@ namespace Dungeon
 				MonsterInterface monster = troops[i];
 				if (monster != null)
 				{
-					if (temp.Count > 0)
+					if (freeLocations.Count > 0)
 					{
-						AddMonster(temp, monster);
+						AddMonster(freeLocations, monster);
 						experience -= monsterList.GetExperience(monster.data.level);
 						if (experience < 0)
 						{
@@ -327,14 +327,14 @@ namespace Dungeon
 			}
 
 			// Place remainging monsters until budget or locations
-			while (experience > 0 && temp.Count > 0)
+			while (experience > 0 && freeLocations.Count > 0)
 			{
 				int monsterExperience;
 				MonsterInterface monster = monsterList.GetMonster(dungeonLevel, experience, out monsterExperience);
 				if (monster == null)
 					break;
 
-				AddMonster(temp, monster);
+				AddMonster(freeLocations, monster);
 				experience -= monsterExperience;
 			}
 
@@ -342,7 +342,7 @@ namespace Dungeon
 			// at info level.
 			if (experience >= monsterList.experienceMin)
 			{
-				if (temp.Count < 1)
+				if (freeLocations.Count < 1)
 					Debug.LogWarning("Placed " + s_locations.Count + " monsters with " + experience + " experience remaining");
 				else
 					Debug.LogWarning("Placed " + s_monsters.Count + " of " + s_locations.Count + " monsters with " + experience + " experience remaining");
