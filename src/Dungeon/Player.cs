@@ -667,10 +667,10 @@ namespace Dungeon
         /// </summary>
         private void SetupOverallHealth()
         {
-            Attributes show = new Attributes(m_baseAttributes);
-            show.TuneAttributes(m_levelAttributes);
-            show.TuneAttributes(m_inventory.attributes);
-            int health = show.GetTrait(TraitInfo.Kind.HEALTH);
+            Attributes attributes = new Attributes(m_baseAttributes);
+            attributes.TuneAttributes(m_levelAttributes);
+            attributes.TuneAttributes(m_inventory.attributes);
+            int health = attributes.GetTrait(TraitInfo.Kind.HEALTH);
             SetHitPoints(health * Master.instance.hitPointScale);
         }
 
