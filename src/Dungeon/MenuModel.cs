@@ -175,13 +175,13 @@ public class MenuModel : MonoBehaviour
             int maxDamage = 0;
             for (int i = 0; i < m_readyActions.Length; ++i)
             {
-                var slotAction = m_readyActions[i];
-                if (slotAction.slot.action == null || slotAction.autoUse == false)
+                var readyAction = m_readyActions[i];
+                if (readyAction.slot.action == null || readyAction.autoUse == false)
                     continue;
-                if (slotAction.slot.damageEstimate > maxDamage)
+                if (readyAction.slot.damageEstimate > maxDamage)
                 {
-                    m_bestAction = slotAction.slot.action;
-                    maxDamage = slotAction.slot.damageEstimate;
+                    m_bestAction = readyAction.slot.action;
+                    maxDamage = readyAction.slot.damageEstimate;
                 }
             }
 
