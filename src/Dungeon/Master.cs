@@ -703,7 +703,7 @@ namespace Dungeon
 			}
 
 			Debug.LogError("Get player name save missing");
-			return "Hobart the Loser";
+			return PlayerSave.PLAYER_NAME_DEFAULT;
 		}
 
 		public bool IsAcademySaveComplete(out bool hasDiploma)

@@ -142,7 +142,7 @@ namespace Dungeon
     protected void InitializePlayer(RoleLocation location, PlayerSave save)
     {
             // initialize player object
-            m_playerName = string.IsNullOrEmpty(save.playerName) ? "Hobart the Loser" : save.playerName;
+            m_playerName = string.IsNullOrEmpty(save.playerName) ? PlayerSave.PLAYER_NAME_DEFAULT : save.playerName;
             m_lineage = LineageData.GetLineage(save.lineage);
             // Enum.Parse throws when the saved sex or hand text does not match an enum member
             // name, so a save with a bad value fails here.
