@@ -56,7 +56,7 @@ namespace Dungeon
 		{
 			ArachnidModel model = Instantiate(m_modelPrefab);
 			model.SetSkin(m_spriteSkin);
-			model.SetLayer("Small");
+			model.SetLayer(MonsterData.MONSTER_SMALL_LAYER);
 			return model;
 		}
 
@@ -97,7 +97,7 @@ namespace Dungeon
 		public AnimationModel InstantiateModel()
 		{
 			BipedModel model = Instantiate(m_modelPrefab);
-			model.SetSkin(m_spriteSkin,"Medium");
+			model.SetSkin(m_spriteSkin,MonsterData.MONSTER_MEDIUM_LAYER);
 			return model;
 		}
 
