@@ -149,8 +149,7 @@ namespace Dungeon
 
       if (plunder != null)
       {
-        var item = plunder.GetXml( xmlDoc, "plunder" );
-        xmlReady.AppendChild( item );
+        xmlReady.AppendChild( plunder.GetXml( xmlDoc, "plunder" ) );
       }
 
       return xmlReady;
