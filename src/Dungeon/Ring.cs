@@ -16,7 +16,7 @@ namespace Dungeon
 
     public static void SetupFactory()
     {
-      s_resources = new PlunderResource<Ring, RingData>( Factory, PlunderData.RESOURCE_ROOT + "Rings" );
+      s_resources = new PlunderResource<Ring, RingData>( Factory, RingData.RESOURCE_FOLDER );
       Plunder.AddFactory( typeof(Ring), typeof(RingData), s_resources );
     }
 

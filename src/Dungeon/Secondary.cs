@@ -39,9 +39,7 @@ namespace Dungeon
 
         public static void SetupFactory ()
         {
-            // The folder string must match SecondaryData.RESOURCE_FOLDER, or the assets will not
-            // be found.
-            s_resources = new PlunderResource<Secondary,SecondaryData> (Factory, "Dungeon/Plunders/OffHands/Secondaries");
+            s_resources = new PlunderResource<Secondary,SecondaryData> (Factory, SecondaryData.RESOURCE_FOLDER);
             Plunder.AddFactory (typeof (Secondary), typeof (SecondaryData), s_resources);
         }
 

@@ -9,9 +9,6 @@ namespace Dungeon
 
     public class SecondaryData : ScriptableObject, SlotInterface
     {
-        /// <summary>
-        /// This must match the folder string used by Secondary.SetupFactory.
-        /// </summary>
         public const string    RESOURCE_FOLDER = "Dungeon/Plunders/OffHands/Secondaries";
 
         [SerializeField] private PlunderData    m_plunder;

@@ -31,9 +31,7 @@ namespace Dungeon
 
         public static void SetupFactory ()
         {
-            // The folder string must match ShieldData.RESOURCE_FOLDER, or the assets will not be
-            // found.
-            s_resources = new PlunderResource<Shield,ShieldData> (Factory, "Dungeon/Plunders/OffHands/Shields");
+            s_resources = new PlunderResource<Shield,ShieldData> (Factory, ShieldData.RESOURCE_FOLDER);
             Plunder.AddFactory (typeof (Shield), typeof (ShieldData), s_resources);
         }
 

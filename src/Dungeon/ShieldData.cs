@@ -9,9 +9,6 @@ namespace Dungeon
 
     public class ShieldData : ScriptableObject, SlotInterface
     {
-        /// <summary>
-        /// This must match the folder string used by Shield.SetupFactory.
-        /// </summary>
         public const string    RESOURCE_FOLDER = "Dungeon/Plunders/OffHands/Shields";
 
         [SerializeField] private PlunderData    m_plunder;

@@ -242,7 +242,7 @@ namespace Dungeon
         {
             // Shares its resource folder with the aspect skills. The path is the same as
             // SkillAspectData.RESOURCE_FOLDER.
-            s_resources = new PlunderResource<SkillAssault, SkillAssaultData>(Factory, "Dungeon/Plunders/Skills");
+            s_resources = new PlunderResource<SkillAssault, SkillAssaultData>(Factory, SkillAssaultData.RESOURCE_FOLDER);
             Plunder.AddFactory(typeof(SkillAssault), typeof(SkillAssaultData), s_resources);
         }
 
