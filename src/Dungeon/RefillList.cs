@@ -72,8 +72,8 @@ public class RefillList : SlotListInterface {
     Potion potion = player.inventory.potion;
     // Offers a top-up to 20 and fixed amounts of 10, 5 and 1 that still fit under 20. For example,
     // 8 uses offers 12, 10, 5 and 1, and 19 offers only 1.
-    if (potion.uses < 20) {
-      AddPotion(potion, 20 - potion.uses);
+    if (potion.uses < Potion.USES_MAX) {
+      AddPotion(potion, Potion.USES_MAX - potion.uses);
       if (potion.uses < 10) {
         AddPotion(potion, 10);
       }

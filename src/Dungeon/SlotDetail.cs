@@ -117,7 +117,7 @@ namespace Dungeon
             SetSection( 0, "Heal");
             SetRemaining( 0, "Uses", uses, uses);
             // Max uses is fixed at 20 here, whatever the item holds.
-            SetItem( 0, "Max Uses", 20.ToString());
+            SetItem( 0, "Max Uses", Potion.USES_MAX.ToString());
         }
 
         //
