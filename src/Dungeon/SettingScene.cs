@@ -206,11 +206,11 @@ public class SettingScene : MonoBehaviour {
   public static int GetPotionWarning() {
     // Stored values are clamped on read, so an out-of-range pref never reaches the slider; 0 means
     // off.
-    return Mathf.Clamp(PlayerPrefs.GetInt(WARNING_POTION_PREF_KEY, 0), 0, WARNING_POTION_MAX);
+    return Mathf.Clamp(PlayerPrefs.GetInt(WARNING_POTION_PREF_KEY, 0), WARNING_POTION_MIN, WARNING_POTION_MAX);
   }
 
   public static int GetRepairWarning() {
-    return Mathf.Clamp(PlayerPrefs.GetInt(WARNING_REPAIR_PREF_KEY, 0), 0, WARNING_REPAIR_MAX);
+    return Mathf.Clamp(PlayerPrefs.GetInt(WARNING_REPAIR_PREF_KEY, 0), WARNING_REPAIR_MIN, WARNING_REPAIR_MAX);
   }
 
   public static float GetVolume(Master.Mixer key) {
