@@ -191,7 +191,7 @@ namespace Dungeon
                 else
                 {
                     m_coolDown = data.StartCoolDown();
-                    actor.HandleAssaultAction(target, this as AssaultInterface);
+                    actor.HandleAssaultAction(target, this);
                     return true;
                 }
             }

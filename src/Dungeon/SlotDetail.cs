@@ -143,8 +143,7 @@ namespace Dungeon
             //
             // Bonus Traits
             //
-            var traits = gadget.GetBaseTraits(extraTraits);
-            SetTraits(0, "Base", traits);
+            SetTraits(0, "Base", gadget.GetBaseTraits(extraTraits));
 
             if (gadget.boost != null)
             {
