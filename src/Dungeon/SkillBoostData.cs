@@ -64,14 +64,14 @@ public class SkillBoostData : ScriptableObject {
       int lowestLevel = -1;
       AssaultSkill boost = null;
       skillLevel = -1;
-      foreach (AssaultSkill sal in m_boosts) {
-         if (lowest == null || sal.level < lowestLevel) {
-            lowest = sal;
-            lowestLevel = sal.level;
+      foreach (AssaultSkill skill in m_boosts) {
+         if (lowest == null || skill.level < lowestLevel) {
+            lowest = skill;
+            lowestLevel = skill.level;
          }
-         if (level >= sal.level && skillLevel < sal.level) {
-            boost = sal;
-            skillLevel = sal.level;
+         if (level >= skill.level && skillLevel < skill.level) {
+            boost = skill;
+            skillLevel = skill.level;
          }
       }
       if (boost == null) {
@@ -88,9 +88,9 @@ public class SkillBoostData : ScriptableObject {
    /// </summary>
    public AssaultInterface GetPlayerAssault(Player player) {
       if (player != null) {
-         SlotData.Kind wk = (m_weapon == Weapon.PRIMARY) ? SlotData.Kind.PRIMARY : SlotData.Kind.OFF_HAND;
+         SlotData.Kind slot = (m_weapon == Weapon.PRIMARY) ? SlotData.Kind.PRIMARY : SlotData.Kind.OFF_HAND;
          int changeCost;
-         Plunder p = player.inventory.GetSlotSelection(wk, out changeCost);
+         Plunder p = player.inventory.GetSlotSelection(slot, out changeCost);
          if (p is AssaultInterface) {
             AssaultInterface a = p as AssaultInterface;
             AssaultData assault = a.GetAssaultData(player.level);
