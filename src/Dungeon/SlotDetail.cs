@@ -425,15 +425,15 @@ namespace Dungeon
         {
             // The section header is written lazily on the first tune, so an empty list writes
             // nothing at all.
-            bool first = false;
+            bool sectionWritten = false;
             int scale = Master.instance.hitPointScale;
 
             // tunes
             foreach (TraitTune t in tunes)
             {
-                if (!first)
+                if (!sectionWritten)
                 {
-                    first = true;
+                    sectionWritten = true;
                     SetSection(depth, section);
                 }
 
@@ -458,16 +458,16 @@ namespace Dungeon
             int scale = Master.instance.hitPointScale;
 
             {
-                bool first = false;
+                bool sectionWritten = false;
 
                 // increase resistance
                 foreach (AspectTune r in resists)
                 {
                     if (r.tune > 0)
                     {
-                        if (!first)
+                        if (!sectionWritten)
                         {
-                            first = true;
+                            sectionWritten = true;
                             SetSection(depth, "Resistance");
                         }
 
@@ -479,16 +479,16 @@ namespace Dungeon
             }
 
             {
-                bool first = false;
+                bool sectionWritten = false;
 
                 // increase weakness
                 foreach (AspectTune r in resists)
                 {
                     if (r.tune < 0)
                     {
-                        if (!first)
+                        if (!sectionWritten)
                         {
-                            first = true;
+                            sectionWritten = true;
                             SetSection(depth, "Weakness");
                         }
 
