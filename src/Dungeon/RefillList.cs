@@ -37,12 +37,12 @@ public class RefillList : SlotListInterface {
     Refresh(player);
   }
 
-  // SlotInterface
+  // SlotListInterface
   public string name {
     get { return "RefillList"; }
   }
 
-  // SlotInterface
+  // SlotListInterface
   public SlotData.Kind slot {
     get { return SlotData.Kind.NONE; }
   }

@@ -37,12 +37,12 @@ public class RepairList : SlotListInterface {
     Refresh(player);
   }
 
-  // SlotInterface
+  // SlotListInterface
   public string name {
     get { return "RepairList"; }
   }
 
-  // SlotInterface
+  // SlotListInterface
   public SlotData.Kind slot {
     get { return SlotData.Kind.NONE; }
   }
