@@ -62,7 +62,7 @@ namespace Dungeon
 			return m_monsterData.Validate(name);
 		}
 
-		// MonsterData
+		// MonsterInterface
 		public AnimationModel InstantiateModel()
 		{
 			var model = Instantiate(m_modelPrefab);
