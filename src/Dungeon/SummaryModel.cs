@@ -142,14 +142,14 @@ namespace Dungeon
             InitializeSlot(SlotData.Kind.SCROLL, m_scroll);
 
             // Initialize the ready actions
-            if (m_readyModels.Length != 4)
+            if (m_readyModels.Length != Inventory.READY_MAXIMUM)
             {
                 // Four ready widgets are expected, but a mismatch is only warned. The loops use
                 // the array length, so the summary shows as many inventory ready slots as there
                 // are widgets.
                 Debug.LogWarning(
                     "Summary ready model count mismatch: " +
-                    m_readyModels.Length + "!=" + 4);
+                    m_readyModels.Length + "!=" + Inventory.READY_MAXIMUM);
             }
             InitializeReady();
         }

@@ -275,7 +275,7 @@ namespace Dungeon
 		
 		private int RefreshGameSaves(out bool graduated)
 		{
-			if (m_saveModels.Length != 4)
+			if (m_saveModels.Length != Master.SAVE_SLOT_COUNT)
 			{
 				Debug.LogError("Title scene and Master save count mismatch");
 			}
