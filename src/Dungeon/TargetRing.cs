@@ -12,10 +12,6 @@ namespace Dungeon
 	{
 		 // target glow lowerlayer
 		private const string TARGET_LOWER_LAYER = "Floor";
-		/// <summary>
-		/// The lower sprite is given a literal order of 1 instead of this constant, so the two
-		/// match only by value.
-		/// </summary>
 		private const int TARGET_LOWER_ORDER = 1;
 
 		// target glow upperlayer
@@ -36,7 +32,7 @@ namespace Dungeon
 			m_lowerSprite = SpriteCache.SpritePool.TakeFrom("TargetLo", renderParent);
 			if (m_lowerSprite != null)
 			{
-				m_lowerSprite.Set(Master.instance.targetSprite, SpriteTile.Tile.defaultMaterial, Color.white, TARGET_LOWER_LAYER, 1);
+				m_lowerSprite.Set(Master.instance.targetSprite, SpriteTile.Tile.defaultMaterial, Color.white, TARGET_LOWER_LAYER, TARGET_LOWER_ORDER);
 				m_lowerSprite.Set(Vector3.zero, Vector3.zero, Vector3.one,QuareVia.BoolActive.ACTIVE);
 			}
 
