@@ -159,15 +159,15 @@ public class VocationData : ScriptableObject {
    /// needs 0 with a next value of 1000.
    /// </summary>
    static public int GetExperienceFromLevel(int level, out int nextExperience) {
-      if (level > 10)
-         level = 10;
+      if (level > Player.PLAYER_LEVEL_MAX)
+         level = Player.PLAYER_LEVEL_MAX;
       int exp = 0;
       int inc = 1000;
       for (int i = 1; i <= level; i++) {
          exp += inc;
          inc += 1000 + i * 500;
       }
-      if (level < 10) {
+      if (level < Player.PLAYER_LEVEL_MAX) {
          nextExperience = exp + inc;
       }
       else {
@@ -187,14 +187,14 @@ public class VocationData : ScriptableObject {
       equipment = new List<Plunder>();
       // Expects eleven entries, one per level from 0 to 10. Fewer entries cap the level that can
       // be reached.
-      if (m_levels.Count != 11) {
+      if (m_levels.Count != Player.PLAYER_LEVEL_MAX + 1) {
          Debug.LogError("VocationData level count does not match player maximum + 1: " + m_levels.Count);
       }
       for (; level < m_levels.Count; level++) {
          m_levels[level].TuneAttributes(tune);
          m_levels[level].AddEquipment(equipment);
          int nextExperience;
-         if (level == 10 || experience < GetExperienceFromLevel(level + 1, out nextExperience))
+         if (level == Player.PLAYER_LEVEL_MAX || experience < GetExperienceFromLevel(level + 1, out nextExperience))
             break;
       }
       return level;
@@ -210,7 +210,7 @@ public class VocationData : ScriptableObject {
       int currentDelta = 750;
       int convertedFilled = 0;
       int convertedDelta = 1000;
-      for (int i = 1; i <= 10; i++) {
+      for (int i = 1; i <= Player.PLAYER_LEVEL_MAX; i++) {
          if (experience < currentFilled + currentDelta) {
             float levelPercent = (float)(experience - currentFilled) / (float)currentDelta;
             return (int)(levelPercent * convertedDelta) + convertedFilled;
