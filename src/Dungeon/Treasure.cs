@@ -253,37 +253,37 @@ namespace Dungeon
 
             // The price is split into whole rubies and remaining gold. A price of 250 is 2 rubies
             // and 50 gold.
-            int rubenough = GoldToRuby (gold);
-            int subrenough = gold - RubyToGold (rubenough);
+            int rubiesOwed = GoldToRuby (gold);
+            int goldOwed = gold - RubyToGold (rubiesOwed);
 
-            if (rubenough > 0)
+            if (rubiesOwed > 0)
             {
-                if (m_ruby >= rubenough)
-                    m_ruby -= rubenough;
+                if (m_ruby >= rubiesOwed)
+                    m_ruby -= rubiesOwed;
                 else
                 {
                     // Missing rubies are charged as gold. With 1 ruby for a price of 250, the gold
                     // still owed becomes 150.
-                    subrenough += RubyToGold (rubenough - m_ruby);
+                    goldOwed += RubyToGold (rubiesOwed - m_ruby);
                     m_ruby = 0;
                 }
             }
 
-            if (subrenough > 0)
+            if (goldOwed > 0)
             {
                 // Rubies are broken into gold while gold and silver cannot cover the rest.
-                while (m_ruby > 0 && m_gold + SilverToGold (m_silver) < subrenough)
+                while (m_ruby > 0 && m_gold + SilverToGold (m_silver) < goldOwed)
                 {
                     m_ruby--;
                     m_gold += RubyToGold (1);
                 }
-                if (m_gold >= subrenough)
-                    m_gold -= subrenough;
+                if (m_gold >= goldOwed)
+                    m_gold -= goldOwed;
                 else
                 {
                     // Gold still missing is charged as 10 silver per gold, and negative silver is
                     // clamped back to zero after an error.
-                    m_silver -= GoldToSilver (subrenough - m_gold);
+                    m_silver -= GoldToSilver (goldOwed - m_gold);
                     m_gold = 0;
                     if (m_silver < 0)
                     {
