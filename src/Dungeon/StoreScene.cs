@@ -293,12 +293,12 @@ namespace Dungeon
         private void SetCategories(RefillList refillList, RepairList repairList)
         {
             var index = 0;
-            var list = Instantiate(m_listPrefab) as SlotListModel;
+            var list = Instantiate(m_listPrefab);
             list.Initialize(m_listContainer, index++ * -m_nextListY);
             m_listItems.Add(list);
             list.Refresh(refillList, OnListSelect);
 
-            list = Instantiate(m_listPrefab) as SlotListModel;
+            list = Instantiate(m_listPrefab);
             list.Initialize(m_listContainer, index++ * -m_nextListY);
             m_listItems.Add(list);
             list.Refresh(repairList, OnListSelect);
@@ -308,7 +308,7 @@ namespace Dungeon
                 if (obj is SlotListInterface)
                 {
                     var typeList = obj as SlotListInterface;
-                    list = Instantiate(m_listPrefab) as SlotListModel;
+                    list = Instantiate(m_listPrefab);
                     list.Initialize(m_listContainer, index * -m_nextListY);
                     m_listItems.Add(list);
                     list.Refresh(typeList, OnListSelect);
@@ -526,7 +526,7 @@ namespace Dungeon
             }
             else
             {
-                item = Instantiate(m_itemPrefab) as SlotItemModel;
+                item = Instantiate(m_itemPrefab);
                 item.Initialize(m_player, m_itemContainer, index * -m_nextItemY);
                 m_slotItems.Add(item);
             }
