@@ -5,9 +5,7 @@ using BoolActive = QuareVia.BoolActive;
 using BoolVisible = QuareVia.BoolVisible;
 using CameraFollow = QuareVia.CameraFollow;
 using ContainerCache = QuareVia.ContainerCache;
-using CreditsData = QuareVia.CreditsData;
 using Int2 = QuareVia.Int2;
-using TextData = QuareVia.TextData;
 
 namespace Dungeon
 {

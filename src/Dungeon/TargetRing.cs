@@ -2,8 +2,6 @@ using UnityEngine;
 
 using ContainerCache = QuareVia.ContainerCache;
 using SpriteCache = QuareVia.SpriteCache;
-using CreditsData = QuareVia.CreditsData;
-using UpdateData = QuareVia.UpdateData;
 
 namespace Dungeon
 {

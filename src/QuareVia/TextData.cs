@@ -1,6 +1,0 @@
-namespace QuareVia
-{
-	public class TextData
-	{
-	}
-}
