@@ -68,7 +68,7 @@ namespace Dungeon
 			var model = Instantiate(m_modelPrefab);
 			model.SetSkin(m_spriteSkin);
 			// Slime models are placed on the "Small" layer.
-			model.SetLayer("Small");
+			model.SetLayer(MonsterData.MONSTER_SMALL_LAYER);
 			return model;
 		}
 	}
